@@ -13,6 +13,22 @@ namespace DbArchiveLib
         /// </summary>
         public static uint BT_CONTAINER = 0x80000000;
 
+        // BLOB type numbers as ints: TIFF, TTIFF and TJPEG are the DL, FL and JL lists, CTIFF the
+        // container-flagged DL.
+        public const int TEXT = 3, PDF = 8, HTML = 9, XML = 10, JPEG = 11;
+        public const int TIFF = 0xff, TTIFF = 0x100, TJPEG = 0x101, CTIFF = unchecked((int)0x800000ff);
+
+        /// <summary>
+        /// Page formats for DbCSConvertBLOB and DbCSGetConvertedBLOBPage; 2 is plain TIFF.
+        /// </summary>
+        public enum FIFMT
+        {
+            FIF_JPEG = 1,
+            FIF_PNG = 3,
+            FIF_TIFF_CCITTFAX4 = 4,
+            FIF_OPTIMISED_TIFF_CCITTFAX4 = 5,
+        }
+
         public enum TagLookup
         {
             TAG_NOT_VERIFIED = 0,

@@ -8,6 +8,12 @@ using System.Drawing.Drawing2D;
 
 namespace DbImageViewer
 {
+    public delegate void AnnotationCreated(Annotation annot, int idx);
+    public delegate void AnnotationEdited(Annotation annot, int idx);
+    public delegate void AnnotationSelected(object sender, MouseEventArgs e, Annotation annot, int idx);
+    public delegate void AnnotationDoubleClicked(object sender, EventArgs e, Annotation annot, int idx);
+    public delegate void ZoomRegionDrawn();
+
     #region Public Enums
     public partial class uctlImageViewer : UserControl
     {
