@@ -1,6 +1,15 @@
 namespace DbPrint
 {
     /// <summary>
+    /// Print job types for DbPrintHandler.AddURLRef; 2 prints as text.
+    /// </summary>
+    public enum DbPrintType
+    {
+        MULTIPAGETIFF = 1,
+        TEXT = 2
+    }
+
+    /// <summary>
     /// Per-entry print settings. Defaults are job type 1 (image) and location 1 (local file).
     /// QueueIndex -1 matches no queue position until it is set.
     /// </summary>

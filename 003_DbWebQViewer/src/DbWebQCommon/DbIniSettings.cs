@@ -421,8 +421,8 @@ namespace DbWebQCommon
             {
                 splitdata[0] = "";
                 splitdata[1] = "";
-                // Entries that Globals.Split rejects are skipped without affecting anything.
-                bdata = Globals.Split(s,ref splitdata[0],ref splitdata[1],'=');
+                // Entries that Common.Split rejects are skipped without affecting anything.
+                bdata = DbArchiveLib.Common.Split(s,ref splitdata[0],ref splitdata[1],'=');
                 if(bdata == false)
                     continue;
 

@@ -62,7 +62,7 @@ namespace DbWebQCommon
                 {   
                     stokens = new string[2];
 
-                    if (Globals.Split(arrdata[i], ref stokens[0], ref stokens[1], ':'))
+                    if (DbArchiveLib.Common.Split(arrdata[i], ref stokens[0], ref stokens[1], ':'))
                     {
                         if (stokens[0].ToUpper() == "NUM_LINKS")
                         {
@@ -91,7 +91,7 @@ namespace DbWebQCommon
 
                     stokens = new string[2];
 
-                    if (Globals.Split(arrdata[i], ref stokens[0], ref stokens[1], ':'))
+                    if (DbArchiveLib.Common.Split(arrdata[i], ref stokens[0], ref stokens[1], ':'))
                     {
                         // Keys are matched in upper case and only for the current link number, so
                         // a line for a later link arriving early is skipped.

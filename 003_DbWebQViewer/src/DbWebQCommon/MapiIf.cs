@@ -66,6 +66,9 @@ namespace DbWebQCommon
 
     public class MapiIf
     {
+        public const int SUCCESS_SUCCESS = 0;
+        public const int USER_ABORT = 1;
+
         /// <summary>
         /// Strings are marshalled as ANSI, so characters outside the system code page may not
         /// survive the call.

@@ -117,7 +117,7 @@ namespace DbWebQViewer
                 DocumentAnnotation objannot = new DocumentAnnotation();
                 // Each record starts as a highlighted label. A TYPE line overrides the type.
                 objannot.GraphicalData = new DbImageViewer.Annotation();
-                ((Annotation)objannot.GraphicalData).Type = (int)Annotation.annotationtype.LABEL;
+                ((Annotation)objannot.GraphicalData).Type = (int)uctlImageViewer.AnnotationEnum.NOTE;
                 ((Annotation)objannot.GraphicalData).Highlight = true;
                 ((Annotation)objannot.GraphicalData).Name = pg.ToString();
                 

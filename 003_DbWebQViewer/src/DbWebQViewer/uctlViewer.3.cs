@@ -1095,6 +1095,17 @@ namespace DbWebQViewer
       this.FitWidthToNavigated();
     }
 
+    /// <summary>
+    /// After navigation a viewer keeps a zoom the user chose; otherwise, when the ini ViewOpenMode
+    /// is "fitwidth", the new side is fitted to the width.
+    /// </summary>
+    private void FitWidthToNavigated()
+    {
+      if (m_dbinisettings.ViewOpenMode.ToUpper() != "FITWIDTH") return;
+      if ((object)this.dbBlobDisplay1 != null && !m_v1preservezoom) this.dbBlobDisplay1.FitToWidth();
+      if ((object)this.dbBlobDisplay2 != null && this.dbBlobDisplay2.Visible && !m_v2preservezoom) this.dbBlobDisplay2.FitToWidth();
+    }
+
     private void tbbtnPrevious_Click(object sender, System.EventArgs e)
     {
       this.PreviousPage();

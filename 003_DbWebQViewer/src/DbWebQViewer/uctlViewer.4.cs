@@ -10,14 +10,13 @@ using System.Drawing.Printing;
 using System.Runtime.InteropServices;
 using DbWebQCommon;
 using V1DocumentList;
+using DListBase = V1DocumentList.DListBase;
+using Page = V1DocumentList.Page;
 using DbArchiveLib;
 using DbImageViewer;
 
 namespace DbWebQViewer
 {
-    [ProgId("DbWebQViewer.uctlViewer")]
-    [ClassInterface(ClassInterfaceType.None)]
-    [Guid("FE53DC5B-1A9F-37BB-9EF1-EB8B49946F6F")]
     public partial class uctlViewer : System.Windows.Forms.UserControl
     {
         /// <summary>
@@ -145,19 +144,19 @@ namespace DbWebQViewer
                 // Any type not matched below is printed as "Note".
                 string strType = "Note";
                 
-                if (((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)DbImageViewer.Type.Note)
+                if (((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)uctlImageViewer.AnnotationEnum.NOTE)
                     strType = "Note";
-                else if ( ((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)DbImageViewer.Type.Highlight)
+                else if ( ((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)uctlImageViewer.AnnotationEnum.HIGHLIGHT)
                     strType = "Highlight";
-                else if ( ((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)DbImageViewer.Type.Line)
+                else if ( ((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)uctlImageViewer.AnnotationEnum.LINE)
                     strType = "Line";
-                else if ( ((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)DbImageViewer.Type.OpaqueRect)
+                else if ( ((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)uctlImageViewer.AnnotationEnum.RECTOPAQUE)
                     strType = "Opaque rectangle";
-                else if ( ((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)DbImageViewer.Type.TransparentRect)
+                else if ( ((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)uctlImageViewer.AnnotationEnum.RECTTRANSPARENT)
                     strType = "Transparent rectangle";
-                else if (((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)DbImageViewer.Type.Stamp)
+                else if (((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)uctlImageViewer.AnnotationEnum.STAMP)
                     strType = "Stamp";
-                else if (((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)DbImageViewer.Type.Text)
+                else if (((DbImageViewer.Annotation)xa.GraphicalData).Type == (int)uctlImageViewer.AnnotationEnum.TEXT)
                     strType = "Text";
                 // Deleted annotations are skipped and don't use up an index, so the numbers stay
                 // 1, 2, 3 with no gaps.

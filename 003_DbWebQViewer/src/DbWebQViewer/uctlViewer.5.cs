@@ -15,6 +15,9 @@ namespace DbWebQViewer
     using DbImageViewer;
     using DbWebQCommon;
     using V1DocumentList;
+using Link = DbWebQCommon.Link;
+using DListBase = V1DocumentList.DListBase;
+using Page = V1DocumentList.Page;
 
     public partial class uctlViewer : UserControl
     {
@@ -30,7 +33,7 @@ namespace DbWebQViewer
             string lookedupaddress = null;
             // When the data has no form feed, the method returns at once and name, address and
             // subject keep what the caller passed in.
-            if (!Common.Split(data, ref header, ref body, '\f'))
+            if (!DbArchiveLib.Common.Split(data, ref header, ref body, '\f'))
             {
                 return;
             }
@@ -41,7 +44,7 @@ namespace DbWebQViewer
                 line = rawline.TrimEnd(new char[] { '\r' });
                 string key = "";
                 string value = "";
-                if (Common.Split(line, ref key, ref value, ':'))
+                if (DbArchiveLib.Common.Split(line, ref key, ref value, ':'))
                 {
                     if (key.ToUpper() == "MAIL_NAME")
                     {
@@ -94,7 +97,7 @@ namespace DbWebQViewer
             // FaxServer and FaxClient pass the result of LookupExecute straight in, and that
             // result can be null. Whether a null reaches this point safely depends on
             // Common.Split.
-            if (!Common.Split(data, ref header, ref body, '\f'))
+            if (!DbArchiveLib.Common.Split(data, ref header, ref body, '\f'))
             {
                 return;
             }
@@ -107,7 +110,7 @@ namespace DbWebQViewer
                 line = rawline.TrimEnd(new char[] { '\r' });
                 string key = "";
                 string value = "";
-                if (Common.Split(line, ref key, ref value, ':'))
+                if (DbArchiveLib.Common.Split(line, ref key, ref value, ':'))
                 {
                     if (key.ToUpper() == "CONTACT_NAME")
                     {
@@ -259,7 +262,7 @@ namespace DbWebQViewer
             // Splits the reply at its first tab and compares the part before it to strid, ignoring
             // case. A reply with no tab is never an error status.
             string msg = "";
-            if (Common.Split(strin, ref name, ref msg, '\t'))
+            if (DbArchiveLib.Common.Split(strin, ref name, ref msg, '\t'))
             {
                 if (name.ToUpper() == strid.ToUpper())
                 {
@@ -866,30 +869,30 @@ namespace DbWebQViewer
                 // from ever being checked without Select.
                 if (this.tbbtnSelectAnnotation.Checked && this.tbbtnCreateAnnotation.Checked)
                 {
-                    this.dbBlobDisplay1.BandingMode = uctlImageViewer.BandingEnums.bmCreateRectangle;
+                    this.dbBlobDisplay1.BandingMode = uctlImageViewer.BandingEnums.ADDEDIT;
                 }
                 else if (this.tbbtnSelectAnnotation.Checked && !this.tbbtnCreateAnnotation.Checked)
                 {
-                    this.dbBlobDisplay1.BandingMode = uctlImageViewer.BandingEnums.bmModify;
+                    this.dbBlobDisplay1.BandingMode = uctlImageViewer.BandingEnums.EDITONLY;
                 }
                 else
                 {
-                    this.dbBlobDisplay1.BandingMode = uctlImageViewer.BandingEnums.bmNoBanding;
+                    this.dbBlobDisplay1.BandingMode = uctlImageViewer.BandingEnums.ZOOM;
                 }
             }
             if (this.dbBlobDisplay2 != null)
             {
                 if (this.tbbtnSelectAnnotation.Checked && this.tbbtnCreateAnnotation.Checked)
                 {
-                    this.dbBlobDisplay2.BandingMode = uctlImageViewer.BandingEnums.bmCreateRectangle;
+                    this.dbBlobDisplay2.BandingMode = uctlImageViewer.BandingEnums.ADDEDIT;
                 }
                 else if (this.tbbtnSelectAnnotation.Checked && !this.tbbtnCreateAnnotation.Checked)
                 {
-                    this.dbBlobDisplay2.BandingMode = uctlImageViewer.BandingEnums.bmModify;
+                    this.dbBlobDisplay2.BandingMode = uctlImageViewer.BandingEnums.EDITONLY;
                 }
                 else
                 {
-                    this.dbBlobDisplay2.BandingMode = uctlImageViewer.BandingEnums.bmNoBanding;
+                    this.dbBlobDisplay2.BandingMode = uctlImageViewer.BandingEnums.ZOOM;
                 }
             }
         }

@@ -13,9 +13,10 @@ using DbArchiveLib;
 using DbImageViewer;
 using DbWebQCommon;
 using V1DocumentList;
+using DListBase = V1DocumentList.DListBase;
+using Page = V1DocumentList.Page;
 using QuaneRo;
-using V1ScriptResources;
-using ElviRa.Xmltools;
+using RegEdit = QuaneRo.RegEdit;
 namespace DbWebQViewer
 {
 	public partial class uctlViewer : UserControl
@@ -630,6 +631,54 @@ namespace DbWebQViewer
 				catch
 				{
 				}
+			}
+
+			/// <summary>
+			/// The list of annotations is shown while annotations are displayed and either the
+			/// Annotation Table is checked or they are not drawn on the image. timer2 shows it once
+			/// the layout has settled; false hides it.
+			/// </summary>
+			private void SetAnnotationTextListControls(bool bshow)
+			{
+				if (bshow && tbbtnDisplayAnnotations.Checked && AnnotationsEnabled()
+					&& (tbbtnAnnotationTable.Checked || !GraphicalAnnotationsMode()))
+				{
+					timer2.Enabled = true;
+					return;
+				}
+				timer2.Enabled = false;
+				lvAnnotations.Visible = false;
+				splitContainer1.Panel2Collapsed = true;
+			}
+
+			/// <summary>
+			/// Rebuilds the list only while it is to be shown.
+			/// </summary>
+			private void RefreshVisibleAnnotListView()
+			{
+				if (lvAnnotations.Visible || timer2.Enabled) UpdateAnnotListView();
+			}
+
+			/// <summary>
+			/// One-shot: fits the first side again once the host has laid out the control.
+			/// </summary>
+			private void timer1_Tick(object sender, EventArgs e)
+			{
+				timer1.Enabled = false;
+				FixSizeDbViewer1();
+				FixSizeDbViewer2();
+				FitWidthToNavigated();
+			}
+
+			/// <summary>
+			/// The user's choice saved by Options wins over the ini AnnotationsPrint default.
+			/// </summary>
+			private void ReadAnnotationsPrint()
+			{
+				bool bprint;
+				string strval = RegEdit.GetSetting("HKEY_CURRENT_USER\\SOFTWARE\\ElviRa\\DbWebQ\\Settings", "PrintAnnotations", m_dbinisettings.AnnotationsPrint.ToString());
+				if (bool.TryParse(strval, out bprint)) m_gbPrintAnnotations = bprint;
+				else m_gbPrintAnnotations = m_dbinisettings.AnnotationsPrint;
 			}
 
 			// method to call option form public properties

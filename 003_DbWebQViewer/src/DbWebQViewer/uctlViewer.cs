@@ -9,8 +9,9 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 
 using DbWebQCommon;
-using Viewer;
 using V1DocumentList;
+using DListBase = V1DocumentList.DListBase;
+using Page = V1DocumentList.Page;
 using DbArchiveLib;
 using System.Net;
 using System.Drawing.Drawing2D;
@@ -341,6 +342,71 @@ namespace DbWebQViewer
         }
 
         /// <summary>
+        /// What the page asked for: a command value other than the view value exports the selected
+        /// documents; otherwise the document is viewed from side 1.
+        /// </summary>
+        private void LoadEvent(object sender, EventArgs e)
+        {
+            string strerrmsg = "";
+
+            if (IsInDesignMode(this)) return;
+
+            string viewvalue = String.IsNullOrEmpty(m_dbqcmdviewvalue) ? "VIEW" : m_dbqcmdviewvalue;
+            if (!String.IsNullOrEmpty(m_dbqcmdvalue) && m_dbqcmdvalue.ToUpper() != viewvalue.ToUpper())
+            {
+                ExportDocuments();
+                return;
+            }
+
+            if (!GetViewingParameters(ref strerrmsg))
+            {
+                MessageBox.Show(strerrmsg, "DbWebQ Client", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            if (!Int32.TryParse(m_blobtypevalue, out m_blobtype))
+            {
+                MessageBox.Show("Illegal value for BLOB type", "DbWebQ Client", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+
+            LoadDbIniSettings();
+            LogDbIniSettings();
+            ReadAnnotationsPrint();
+            LoadPermissions();
+            LoadTags();
+            LoadLinks();
+
+            BuildAnnotListColumns();
+            LinkControlsConfigure();
+            SetEmailToolbarButton();
+            SetFaxToolbarButton();
+            SetPrintToolbarButton();
+            OnLoadDisplayAnnotations();
+
+            if (!LoadBLOBStructure()) return;
+            m_numsides = m_pages.GetSidesCount();
+
+            ViewBlobDocument();
+            SetToolbarStatus();
+            SetFrontBackImage();
+            SetAnnotationHeader();
+            SetAnnotationToolbarButtons();
+            SetAnnotationMode();
+            FixSizeDbViewer1();
+            FixSizeDbViewer2();
+            if (tbbtnDisplayAnnotations.Checked)
+            {
+                DownloadAnnotations();
+                CorrectionIllegal();
+                DisplayGraphicalAnnotations(m_pagepos);
+            }
+            SetAnnotationTextListControls(true);
+            RefreshVisibleAnnotListView();
+            // The first side is fitted again once the host has finished laying out the control.
+            timer1.Enabled = true;
+        }
+
+        /// <summary>
         /// The order matters. The selection and ini settings must be loaded before UnpackDocuments,
         /// and the command value then picks e-mail, fax or print; any other value prints.
         /// </summary>
@@ -379,6 +445,105 @@ namespace DbWebQViewer
                 FaxDocuments();
             else
                 PrintDocuments();
+        }
+
+        /// <summary>
+        /// The page gives the selected documents of one document type: TagNames holds the tag names
+        /// separated by commas, TagValues one group of values per document, groups separated by
+        /// semicolons and values by commas, in the order of the names.
+        /// </summary>
+        private Boolean AssembleSelectedDocuments()
+        {
+            string[] names = m_tagnames.Split(',');
+            m_documents.Clear();
+            foreach (string group in m_tagvalues.Split(';'))
+            {
+                if (String.IsNullOrEmpty(group.Trim())) continue;
+                string[] values = group.Split(',');
+                if (values.Length != names.Length)
+                {
+                    LogMessage("Selection " + group + " does not match tag names " + m_tagnames);
+                    return false;
+                }
+                Document doc = new Document();
+                doc.Name = m_docidvalue;
+                for (int i = 0; i < names.Length; i++)
+                    doc.Tags.AddTagData(names[i].Trim(), values[i].Trim());
+                m_documents.Add(doc);
+            }
+            return m_documents.Count > 0;
+        }
+
+        /// <summary>
+        /// Asks the server (UNPACK) for each selected document's BLOB, BLOB type, side count and
+        /// extension; the reply is the OBJECT/PARAM XML that a view page hosts the control with.
+        /// </summary>
+        private Boolean UnpackDocuments()
+        {
+            string error = "";
+            foreach (Document currentDoc in m_documents)
+            {
+                string url = m_dbwebqhosturl + m_dbwebqurl + "?" + m_dbqcmdname + "=UNPACK&"
+                    + m_sidname + "=" + m_sidvalue + "&" + currentDoc.Tags.TagsToURLPart();
+                LogMessage(MaskSessionId(url));
+                string data = DataTransport.ReadURLData(url, "Unpack", m_dbinisettings.HTMLCharSet, ref error);
+                if (data == null)
+                {
+                    MessageBox.Show(error, "Unpack", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return false;
+                }
+                if (IsServerProcessError(data, "Unpack")) return false;
+
+                int blobvalue = 0, blobtype = 0, numsides = 0;
+                string extension = "";
+                System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
+                try
+                {
+                    xmlDoc.LoadXml(data);
+                }
+                catch (Exception ex)
+                {
+                    error = ex.Message;
+                }
+                if (error != "" || !XMLIsDocumentUnpackingSuccessful(xmlDoc, ref error)
+                    || !XMLGetDocumentData(xmlDoc, ref blobvalue, ref blobtype, ref numsides, ref extension, ref error))
+                {
+                    MessageBox.Show(error, "Unpack", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return false;
+                }
+                currentDoc.BlobValue = blobvalue;
+                currentDoc.BlobType = blobtype;
+                currentDoc.TotalSides = numsides;
+                currentDoc.Extension = extension;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Prints every side of every selected document in one job; text documents print as text.
+        /// </summary>
+        private Boolean PrintDocuments()
+        {
+            PrintDialog dialog = new PrintDialog();
+            dialog.Document = m_printhandler;
+            if (dialog.ShowDialog() != DialogResult.OK) return false;
+
+            m_printhandler.PrintRefs.Clear();
+            foreach (Document currentDoc in m_documents)
+            {
+                int sides = (currentDoc.BlobType == 3) ? 1 : currentDoc.TotalSides;
+                for (int j = 0; j < sides; j++)
+                {
+                    string printref = m_dbwebqhosturl + m_dbwebqurl + "?" + m_dbqcmdname + "=GETBLOBCACHE&"
+                        + m_sidname + "=" + m_sidvalue + "&"
+                        + m_blobname + "=" + currentDoc.BlobValue + "&"
+                        + m_blobtypename + "=" + currentDoc.BlobType + "&"
+                        + "PAGEIDX=" + (j + 1).ToString();
+                    m_printhandler.AddURLRef(printref, (int)((currentDoc.BlobType == 3) ? DbPrintType.TEXT : DbPrintType.MULTIPAGETIFF));
+                }
+            }
+            m_printhandler.Print();
+            return true;
         }
 
         private bool FaxDocuments()
@@ -420,7 +585,7 @@ namespace DbWebQViewer
                     // Text blobs are written directly into FaxOut, next to req.tmp.
                     string download_path = FileHandler.GetTempFileName(currentDoc.BlobValue  + "_" + (j + 1).ToString(), ext, @"DbWebQ\FaxOut");
 
-                    if (DataTransport.DbHTTPOpenHttpRequest(download_url, out webresponse, out responsestream, out responsereader, out error) == false)
+                    if (DataTransport.DbHTTPOpenHttpRequest(download_url, ref webresponse, ref responsestream, ref responsereader, ref error) == false)
                     {
                         LogMessage(error);
                         MessageBox.Show(error, "Fax", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -435,11 +600,11 @@ namespace DbWebQViewer
                     {
                         LogMessage(ex.ToString());
                         MessageBox.Show(ex.ToString(), "Fax", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        DataTransport.DbHTTPCloseHttpRequest(out webresponse, out responsestream, out responsereader, out error);
+                        DataTransport.DbHTTPCloseHttpRequest(ref webresponse, ref responsestream, ref responsereader, ref error);
                         return false;
                     }
 
-                    DataTransport.DbHTTPCloseHttpRequest(out webresponse, out responsestream, out responsereader, out error);
+                    DataTransport.DbHTTPCloseHttpRequest(ref webresponse, ref responsestream, ref responsereader, ref error);
                 }
                 else
                 {
@@ -475,7 +640,7 @@ namespace DbWebQViewer
                         responsestream = null;
                         responsereader = null;
 
-                        if (DataTransport.DbHTTPOpenHttpRequest(download_url, out webresponse, out responsestream, out responsereader, out error) == false)
+                        if (DataTransport.DbHTTPOpenHttpRequest(download_url, ref webresponse, ref responsestream, ref responsereader, ref error) == false)
                         {
                             LogMessage(error);
                             MessageBox.Show(error, "Fax", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -490,11 +655,11 @@ namespace DbWebQViewer
                         {
                             LogMessage(ex.ToString());
                             MessageBox.Show(ex.ToString(), "Fax", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            DataTransport.DbHTTPCloseHttpRequest(out webresponse, out responsestream, out responsereader, out error);
+                            DataTransport.DbHTTPCloseHttpRequest(ref webresponse, ref responsestream, ref responsereader, ref error);
                             return false;
                         }
 
-                        DataTransport.DbHTTPCloseHttpRequest(out webresponse, out responsestream, out responsereader, out error);
+                        DataTransport.DbHTTPCloseHttpRequest(ref webresponse, ref responsestream, ref responsereader, ref error);
                     } // next page
                 }
             }
@@ -504,7 +669,7 @@ namespace DbWebQViewer
             // request list.
             if (imgpdf.FileNames.Count > 0)
             {
-                if (JoinAttachments("FaxOut", imgpdf, true, out error) == false)
+                if (JoinAttachments("FaxOut", imgpdf, true, ref error) == false)
                 {
                     MessageBox.Show(error, "Fax", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return false;
@@ -629,7 +794,7 @@ namespace DbWebQViewer
                     responsestream = null;
                     responsereader = null;
 
-                    if (DataTransport.DbHTTPOpenHttpRequest(download_url, out webresponse, out responsestream, out responsereader, out error) == false)
+                    if (DataTransport.DbHTTPOpenHttpRequest(download_url, ref webresponse, ref responsestream, ref responsereader, ref error) == false)
                     {
                         LogMessage(error);
                         MessageBox.Show(error, "Email", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -644,11 +809,11 @@ namespace DbWebQViewer
                     {
                         LogMessage(ex.ToString());
                         MessageBox.Show(ex.ToString(), "Email", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        DataTransport.DbHTTPCloseHttpRequest(out webresponse, out responsestream, out responsereader, out error);
+                        DataTransport.DbHTTPCloseHttpRequest(ref webresponse, ref responsestream, ref responsereader, ref error);
                         return false;
                     }
 
-                    DataTransport.DbHTTPCloseHttpRequest(out webresponse, out responsestream, out responsereader, out error);
+                    DataTransport.DbHTTPCloseHttpRequest(ref webresponse, ref responsestream, ref responsereader, ref error);
 
                 }
                 else
@@ -685,7 +850,7 @@ namespace DbWebQViewer
                         webresponse = null;
                         responsestream = null;
                         responsereader = null;
-                        if (DataTransport.DbHTTPOpenHttpRequest(download_url, out webresponse, out responsestream, out responsereader, out error) == false)
+                        if (DataTransport.DbHTTPOpenHttpRequest(download_url, ref webresponse, ref responsestream, ref responsereader, ref error) == false)
                         {
                             LogMessage(error);
                             MessageBox.Show(error, "Email", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -700,11 +865,11 @@ namespace DbWebQViewer
                         {
                             LogMessage(ex.ToString());
                             MessageBox.Show(ex.ToString(), "Email", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            DataTransport.DbHTTPCloseHttpRequest(out webresponse, out responsestream, out responsereader, out error);
+                            DataTransport.DbHTTPCloseHttpRequest(ref webresponse, ref responsestream, ref responsereader, ref error);
                             return false;
                         }
 
-                        DataTransport.DbHTTPCloseHttpRequest(out webresponse, out responsestream, out responsereader, out error);
+                        DataTransport.DbHTTPCloseHttpRequest(ref webresponse, ref responsestream, ref responsereader, ref error);
 
                     } // next page
                 }
@@ -724,7 +889,7 @@ namespace DbWebQViewer
                     {
                         // The joined output is named after BlobValue, which gives one combined
                         // attachment per document.
-                        if (JoinAttachments("" + currentDoc.BlobValue, imgfinal, false, out error) == false)
+                        if (JoinAttachments("" + currentDoc.BlobValue, imgfinal, false, ref error) == false)
                         {
                             LogMessage("Joining failed: " + error);
                             MessageBox.Show(error, "Email", MessageBoxButtons.OK, MessageBoxIcon.Warning);

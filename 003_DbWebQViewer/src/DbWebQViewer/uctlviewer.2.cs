@@ -35,10 +35,10 @@ namespace DbWebQViewer
                 {
                     lvitem = lvAnnotations.Items.Add(nannotnumbercounter.ToString());
                     lvitem.Tag = ndocannotidx.ToString();
-                    lvitem.SubItems.Add(docannotation.GraphicalData.Date);
-                    lvitem.SubItems.Add(docannotation.GraphicalData.Time);
-                    lvitem.SubItems.Add(docannotation.GraphicalData.UserData);
-                    lvitem.SubItems.Add(docannotation.GraphicalData.Text);
+                    lvitem.SubItems.Add(((DbImageViewer.Annotation)docannotation.GraphicalData).Date);
+                    lvitem.SubItems.Add(((DbImageViewer.Annotation)docannotation.GraphicalData).Time);
+                    lvitem.SubItems.Add(((DbImageViewer.Annotation)docannotation.GraphicalData).UserData);
+                    lvitem.SubItems.Add(((DbImageViewer.Annotation)docannotation.GraphicalData).Text);
                     fFontsize = 8.25f;
                     lvitem.Font = new Font("Arial", fFontsize, FontStyle.Regular);
                     nannotnumbercounter++;
@@ -137,6 +137,75 @@ namespace DbWebQViewer
                 tbbtnPrintSplit.Enabled = (m_dbinisettings.PrintEnabled == true);
             
         }
+        /// <summary>
+        /// Client sending gets a split button whose Selection item sends the current side and
+        /// whose Document item (or the button itself) sends every side; server sending gets a
+        /// plain button. Images 2 to 4 of imageList1 are the mail, fax and printer icons. The
+        /// buttons go before the Options separator, once.
+        /// </summary>
+        private void LoadMailButton()
+        {
+            if (tbbtnMail != null || tbbtnMailSplit != null) return;
+            if (m_dbinisettings.EmailType.ToUpper() == "SERVER")
+                tbbtnMail = (ToolStripButton)AddToolbarButton(new ToolStripButton(), "Email", 2, delegate { EMailDocument(); });
+            else
+            {
+                tbbtnMailSplit = (ToolStripSplitButton)AddToolbarButton(new ToolStripSplitButton(), "Email", 2, delegate { EMailDocument(); });
+                tbmnuMailSelection = (ToolStripMenuItem)tbbtnMailSplit.DropDownItems.Add("Selection", null, delegate { EmailClient(true); });
+                tbmnuMailDocument = (ToolStripMenuItem)tbbtnMailSplit.DropDownItems.Add("Document", null, delegate { EmailClient(false); });
+            }
+        }
+        private void LoadFaxButton()
+        {
+            if (tbbtnFax != null || tbbtnFaxSplit != null) return;
+            if (m_dbinisettings.FaxType.ToUpper() == "SERVER")
+                tbbtnFax = (ToolStripButton)AddToolbarButton(new ToolStripButton(), "Fax", 3, delegate { FaxDocument(); });
+            else
+            {
+                tbbtnFaxSplit = (ToolStripSplitButton)AddToolbarButton(new ToolStripSplitButton(), "Fax", 3, delegate { FaxDocument(); });
+                tbmnuFaxSelection = (ToolStripMenuItem)tbbtnFaxSplit.DropDownItems.Add("Selection", null, delegate { FaxClient(true); });
+                tbmnuFaxDocument = (ToolStripMenuItem)tbbtnFaxSplit.DropDownItems.Add("Document", null, delegate { FaxClient(false); });
+            }
+        }
+        /// <summary>
+        /// A text document prints whole, so it gets the plain button as server printing does.
+        /// </summary>
+        private void LoadPrintButton()
+        {
+            if (tbbtnPrint != null || tbbtnPrintSplit != null) return;
+            if (m_dbinisettings.PrintImageType.ToUpper() == "SERVER" || m_blobtype == 3)
+                tbbtnPrint = (ToolStripButton)AddToolbarButton(new ToolStripButton(), "Print", 4, delegate { PrintDocument(); });
+            else
+            {
+                tbbtnPrintSplit = (ToolStripSplitButton)AddToolbarButton(new ToolStripSplitButton(), "Print", 4, delegate { PrintClientImage(false); });
+                tbmnuPrintSelection = (ToolStripMenuItem)tbbtnPrintSplit.DropDownItems.Add("Selection", null, delegate { PrintDocument(); });
+                tbmnuPrintDocument = (ToolStripMenuItem)tbbtnPrintSplit.DropDownItems.Add("Document", null, delegate { PrintClientImage(false); });
+            }
+        }
+        private ToolStripItem AddToolbarButton(ToolStripItem item, string text, int image, EventHandler click)
+        {
+            item.DisplayStyle = ToolStripItemDisplayStyle.Image;
+            item.Image = imageList1.Images[image];
+            item.ImageScaling = ToolStripItemImageScaling.None;
+            item.Text = text;
+            if (item is ToolStripSplitButton)
+                ((ToolStripSplitButton)item).ButtonClick += click;
+            else
+                item.Click += click;
+            tbDisplay.Items.Insert(tbDisplay.Items.IndexOf(toolStripSeparator8), item);
+            return item;
+        }
+        /// <summary>
+        /// Chooses by the ini FaxType as EMailDocument does for mail: SERVER faxes through the
+        /// server, anything else sends every side to the fax program.
+        /// </summary>
+        private void FaxDocument()
+        {
+            if (m_dbinisettings.FaxType.ToUpper() == "SERVER")
+                FaxServer();
+            else
+                FaxClient(false);
+        }
         private void OnLoadDisplayAnnotations()
         {
             if ((AnnotationsEnabled()) && (m_dbinisettings.AnnotationsDisplay))
@@ -222,7 +291,7 @@ namespace DbWebQViewer
             // kept.
             foreach (DbWebQCommon.DocumentAnnotation docannotation in m_annotations.Annotations)
             {
-                if (docannotation.GraphicalData.Width == 0 && docannotation.GraphicalData.Height == 0)
+                if (((DbImageViewer.Annotation)docannotation.GraphicalData).Width == 0 && ((DbImageViewer.Annotation)docannotation.GraphicalData).Height == 0)
                 {
                     docannotation.IsDeleted = true;
                     continue;
@@ -241,41 +310,41 @@ namespace DbWebQViewer
                 // An overflow on the right moves the box to the left edge and keeps its width
                 // unless it is wider than the image. With an image 1000 wide, Left 900 and Width
                 // 200 become Left 0 and Width 200. Width 1500 becomes 1000.
-                if (docannotation.GraphicalData.Left > objviewer.ImageWidth ||
-                        docannotation.GraphicalData.Left + docannotation.GraphicalData.Width > objviewer.ImageWidth)
+                if (((DbImageViewer.Annotation)docannotation.GraphicalData).Left > objviewer.ImageWidth ||
+                        ((DbImageViewer.Annotation)docannotation.GraphicalData).Left + ((DbImageViewer.Annotation)docannotation.GraphicalData).Width > objviewer.ImageWidth)
                 {
-                    docannotation.GraphicalData.Left = 0;
-                    if (docannotation.GraphicalData.Width > objviewer.ImageWidth)
-                        docannotation.GraphicalData.Width = objviewer.ImageWidth;
+                    ((DbImageViewer.Annotation)docannotation.GraphicalData).Left = 0;
+                    if (((DbImageViewer.Annotation)docannotation.GraphicalData).Width > objviewer.ImageWidth)
+                        ((DbImageViewer.Annotation)docannotation.GraphicalData).Width = objviewer.ImageWidth;
                     docannotation.IsDirty = true;
                 }
 
                 // A negative Left, or a box that ends left of zero, is pulled to the left edge.
                 // The same width clamp applies.
-                if (docannotation.GraphicalData.Left < 0 || (docannotation.GraphicalData.Left + docannotation.GraphicalData.Width) < 0)
+                if (((DbImageViewer.Annotation)docannotation.GraphicalData).Left < 0 || (((DbImageViewer.Annotation)docannotation.GraphicalData).Left + ((DbImageViewer.Annotation)docannotation.GraphicalData).Width) < 0)
                 {
-                    docannotation.GraphicalData.Left = 0;
-                    if (docannotation.GraphicalData.Width > objviewer.ImageWidth)
-                        docannotation.GraphicalData.Width = objviewer.ImageWidth;
+                    ((DbImageViewer.Annotation)docannotation.GraphicalData).Left = 0;
+                    if (((DbImageViewer.Annotation)docannotation.GraphicalData).Width > objviewer.ImageWidth)
+                        ((DbImageViewer.Annotation)docannotation.GraphicalData).Width = objviewer.ImageWidth;
                     docannotation.IsDirty = true;
                 }
 
                 // The vertical checks mirror the horizontal ones against ImageHeight. With height
                 // 800, Top 700 and Height 300 become Top 0 and Height 300.
-                if (docannotation.GraphicalData.Top > objviewer.ImageHeight ||
-                        docannotation.GraphicalData.Top + docannotation.GraphicalData.Height > objviewer.ImageHeight)
+                if (((DbImageViewer.Annotation)docannotation.GraphicalData).Top > objviewer.ImageHeight ||
+                        ((DbImageViewer.Annotation)docannotation.GraphicalData).Top + ((DbImageViewer.Annotation)docannotation.GraphicalData).Height > objviewer.ImageHeight)
                 {
-                    docannotation.GraphicalData.Top = 0;
-                    if (docannotation.GraphicalData.Height > objviewer.ImageHeight)
-                        docannotation.GraphicalData.Height = objviewer.ImageHeight;
+                    ((DbImageViewer.Annotation)docannotation.GraphicalData).Top = 0;
+                    if (((DbImageViewer.Annotation)docannotation.GraphicalData).Height > objviewer.ImageHeight)
+                        ((DbImageViewer.Annotation)docannotation.GraphicalData).Height = objviewer.ImageHeight;
                     docannotation.IsDirty = true;
                 }
 
-                if (docannotation.GraphicalData.Top < 0 || (docannotation.GraphicalData.Top + docannotation.GraphicalData.Height) < 0)
+                if (((DbImageViewer.Annotation)docannotation.GraphicalData).Top < 0 || (((DbImageViewer.Annotation)docannotation.GraphicalData).Top + ((DbImageViewer.Annotation)docannotation.GraphicalData).Height) < 0)
                 {
-                    docannotation.GraphicalData.Top = 0;
-                    if (docannotation.GraphicalData.Height > objviewer.ImageHeight)
-                        docannotation.GraphicalData.Height = objviewer.ImageHeight;
+                    ((DbImageViewer.Annotation)docannotation.GraphicalData).Top = 0;
+                    if (((DbImageViewer.Annotation)docannotation.GraphicalData).Height > objviewer.ImageHeight)
+                        ((DbImageViewer.Annotation)docannotation.GraphicalData).Height = objviewer.ImageHeight;
                     docannotation.IsDirty = true;
                 }
             }
@@ -646,7 +715,7 @@ MessageBox.Show("load file success");
             dbBlobDisplay1.MultiPage = m_multipageimage;
             this.splitContainer1.Panel1.Controls.Add(dbBlobDisplay1);
             dbBlobDisplay1.InterpolationMode = m_interpolationmode;
-            dbBlobDisplay1.BandingMode = DbImageViewer.uctlImageViewer.BandingEnums.None;
+            dbBlobDisplay1.BandingMode = DbImageViewer.uctlImageViewer.BandingEnums.ZOOM;
             dbBlobDisplay1.FitPage = true;
             dbBlobDisplay1.MultiPage = false;
 
@@ -689,7 +758,7 @@ MessageBox.Show("load file success");
             dbBlobDisplay2.MultiPage = m_multipageimage;
             this.splitContainer1.Panel1.Controls.Add(dbBlobDisplay2);
             dbBlobDisplay2.InterpolationMode = m_interpolationmode;
-            dbBlobDisplay2.BandingMode = DbImageViewer.uctlImageViewer.BandingEnums.None;
+            dbBlobDisplay2.BandingMode = DbImageViewer.uctlImageViewer.BandingEnums.ZOOM;
             dbBlobDisplay2.FitPage = true;
             dbBlobDisplay2.MultiPage = false;
 
