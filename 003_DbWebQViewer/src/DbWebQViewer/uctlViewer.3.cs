@@ -633,7 +633,7 @@ namespace DbWebQViewer
 
       if (this.rtxtBlobDisplay != null)
       {
-        this.Controls.Remove(this.rtxtBlobDisplay);
+        this.splitContainer1.Panel1.Controls.Remove(this.rtxtBlobDisplay);
         this.rtxtBlobDisplay = null;
       }
 
@@ -645,13 +645,13 @@ namespace DbWebQViewer
       
       if ((object)this.dbBlobDisplay1 != null)
       {
-        this.Controls.Remove(this.dbBlobDisplay1);
+        this.splitContainer1.Panel1.Controls.Remove(this.dbBlobDisplay1);
         this.dbBlobDisplay1 = null;
       }
 
       if ((object)this.dbBlobDisplay2 != null)
       {
-        this.Controls.Remove(this.dbBlobDisplay2);
+        this.splitContainer1.Panel1.Controls.Remove(this.dbBlobDisplay2);
         this.dbBlobDisplay2 = null;
       }
     }

@@ -1,0 +1,202 @@
+// Stand-in for the DbWebQ server, which can't be had here: a small HttpListener server that
+// serves the documents of a data folder to the viewer. Files by URL (dbclient.dbini, tags, perms,
+// links) are the folder's own files. Documents live in blobs/: <BLOB>.tif (multi-page TIFF),
+// <BLOB>.txt, .html, .xml, .pdf, or a folder <BLOB>/ holding a document list list.dl and its page
+// files. Every error is text/plain "**DBAERR**<TAB>message".
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+
+namespace DbWebQServer
+{
+    public class Server
+    {
+        readonly string m_data;
+        readonly HttpListener m_listener = new HttpListener();
+
+        public Server(string datafolder, int port)
+        {
+            m_data = Path.GetFullPath(datafolder);
+            m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        }
+
+        public static void Main(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.WriteLine("usage: DbWebQServer.exe <data folder> <port>");
+                return;
+            }
+            Server server = new Server(args[0], int.Parse(args[1]));
+            server.Start();
+            Console.WriteLine("DbWebQ stand-in serving " + server.m_data + " on 127.0.0.1:" + args[1]);
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+        }
+
+        public void Start()
+        {
+            m_listener.Start();
+            m_listener.BeginGetContext(OnRequest, null);
+        }
+
+        public void Stop()
+        {
+            m_listener.Close();
+        }
+
+        void OnRequest(IAsyncResult result)
+        {
+            HttpListenerContext context;
+            try { context = m_listener.EndGetContext(result); }
+            catch (Exception) { return; }
+            m_listener.BeginGetContext(OnRequest, null);
+            try
+            {
+                Reply reply = Handle(context.Request.Url.AbsolutePath, context.Request.QueryString);
+                context.Response.ContentType = reply.ContentType;
+                context.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);
+            }
+            catch (Exception ex)
+            {
+                Reply error = Error(ex.Message);
+                context.Response.ContentType = error.ContentType;
+                context.Response.OutputStream.Write(error.Body, 0, error.Body.Length);
+            }
+            context.Response.Close();
+        }
+
+        public class Reply
+        {
+            public string ContentType;
+            public byte[] Body;
+            public Reply(string type, byte[] body) { ContentType = type; Body = body; }
+        }
+
+        static Reply Text(string text) { return new Reply("text/html; charset=utf-8", Encoding.UTF8.GetBytes(text)); }
+
+        static Reply Error(string message) { return new Reply("text/plain", Encoding.UTF8.GetBytes("**DBAERR**\t" + message)); }
+
+        Reply Handle(string path, NameValueCollection query)
+        {
+            string command = query["DbQCMD"];
+            if (command == null)
+            {
+                string file = Path.GetFullPath(Path.Combine(m_data, Uri.UnescapeDataString(path).TrimStart('/')));
+                if (!file.StartsWith(m_data) || !File.Exists(file)) return Error("No such file " + path);
+                return new Reply(ContentType(file), File.ReadAllBytes(file));
+            }
+            switch (command.ToUpper())
+            {
+                case "GETBLOBCACHE": return Side(query["BLOB"], Index(query), null);
+                case "GETBLOBCONVERT": return Side(query["BLOB"], Index(query), query["USAGE"]);
+                case "GETDL": return Text(File.ReadAllText(DocumentList(query["BLOB"])));
+                default: return Error("Unknown command " + command);
+            }
+        }
+
+        static int Index(NameValueCollection query)
+        {
+            int index;
+            if (!int.TryParse(query["PAGEIDX"], out index) || index < 1) throw new Exception("Illegal page index " + query["PAGEIDX"]);
+            return index;
+        }
+
+        static string ContentType(string file)
+        {
+            switch (Path.GetExtension(file).ToLower())
+            {
+                case ".tif": return "image/tiff";
+                case ".jpg": return "image/jpeg";
+                case ".png": return "image/png";
+                case ".pdf": return "application/pdf";
+                case ".html": return "text/html";
+                case ".xml": return "text/xml";
+                default: return "text/plain; charset=utf-8";
+            }
+        }
+
+        /// <summary>
+        /// The stored file of a BLOB, or its folder for a document list.
+        /// </summary>
+        string Blob(string blob)
+        {
+            int number;
+            if (!int.TryParse(blob, out number)) throw new Exception("Illegal BLOB " + blob);
+            string folder = Path.Combine(m_data, "blobs");
+            if (Directory.Exists(Path.Combine(folder, blob))) return Path.Combine(folder, blob);
+            string file = Directory.GetFiles(folder, blob + ".*").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == blob && !IsSideFile(f));
+            if (file == null) throw new Exception("BLOB " + blob + " not found");
+            return file;
+        }
+
+        static bool IsSideFile(string file)
+        {
+            string ext = Path.GetExtension(file).ToLower();
+            return ext == ".tags" || ext == ".links" || ext == ".annotations";
+        }
+
+        string DocumentList(string blob)
+        {
+            string folder = Blob(blob);
+            if (!Directory.Exists(folder)) throw new Exception("BLOB " + blob + " is not a container");
+            return Path.Combine(folder, "list.dl");
+        }
+
+        /// <summary>
+        /// The files of a document list's sides in order: each line's front, then its back.
+        /// </summary>
+        List<string> ListSides(string blob)
+        {
+            List<string> sides = new List<string>();
+            string[] lines = File.ReadAllLines(DocumentList(blob));
+            for (int i = 1; i < lines.Length && lines[i].Trim() != ""; i++)
+            {
+                string[] fields = lines[i].Split(',');
+                sides.Add(fields[0].Trim().Trim('"'));
+                if (fields.Length > 2 && fields[2].Trim().Trim('"') != "") sides.Add(fields[2].Trim().Trim('"'));
+            }
+            return sides.Select(s => Path.Combine(Blob(blob), s)).ToList();
+        }
+
+        /// <summary>
+        /// Side index (1-based) of a document as a standalone file; text, web and PDF documents
+        /// come whole.
+        /// </summary>
+        Reply Side(string blob, int index, string usage)
+        {
+            string file = Blob(blob);
+            int frame = index;
+            if (Directory.Exists(file))
+            {
+                frame = 1;
+                List<string> sides = ListSides(blob);
+                if (index > sides.Count) throw new Exception("Page " + index + " out of range");
+                file = sides[index - 1];
+            }
+            if (Path.GetExtension(file).ToLower() == ".tif")
+                return new Reply("image/tiff", TiffFrame(file, frame));
+            return new Reply(ContentType(file), File.ReadAllBytes(file));
+        }
+
+        static byte[] TiffFrame(string file, int index)
+        {
+            using (Image image = Image.FromFile(file))
+            {
+                if (index > image.GetFrameCount(FrameDimension.Page)) throw new Exception("Page " + index + " out of range");
+                image.SelectActiveFrame(FrameDimension.Page, index - 1);
+                using (Bitmap frame = new Bitmap(image))
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    frame.Save(stream, ImageFormat.Tiff);
+                    return stream.ToArray();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using DbWebQViewer;
+
+// Runs the viewer as the example host does, against the DbWebQ stand-in serving a copy of the
+// sample data on a free loopback port. Message boxes and dialogs opened meanwhile are answered by
+// Answer (default: closed) and their texts kept in Messages.
+public class ViewerHarness : IDisposable
+{
+    public readonly string Data;
+    public readonly string Host;
+    public readonly List<string> Messages = new List<string>();
+    public Func<Form, bool> Answer;
+    public uctlViewer Viewer;
+    readonly DbWebQServer.Server m_server;
+    readonly Form m_form = new Form();
+    readonly Timer m_timer = new Timer();
+
+    public ViewerHarness()
+    {
+        Data = Path.Combine(Path.GetTempPath(), "dbwebq-test-" + Guid.NewGuid().ToString("N"));
+        Copy(Path.Combine(Path.GetDirectoryName(typeof(ViewerHarness).Assembly.Location), "../../../stubs/DbWebQServer/data"), Data);
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Host = "http://127.0.0.1:" + port;
+        m_server = new DbWebQServer.Server(Data, port);
+        m_server.Start();
+        m_timer.Interval = 50;
+        m_timer.Tick += delegate { AnswerDialogs(); };
+        m_timer.Start();
+    }
+
+    static void Copy(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+        foreach (string dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+    }
+
+    void AnswerDialogs()
+    {
+        foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
+        {
+            if (form == m_form || !form.Visible) continue;
+            if (Answer != null && Answer(form)) continue;
+            Messages.Add(form.Text + ": " + Texts(form));
+            form.Close();
+        }
+    }
+
+    static string Texts(Control control)
+    {
+        // Mono's message box draws its text itself and keeps it in msgbox_text.
+        FieldInfo message = control.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+        string text = message == null ? "" : (string)message.GetValue(control) + " ";
+        foreach (Control child in control.Controls) text += child.Text + " " + Texts(child);
+        return text;
+    }
+
+    /// <summary>
+    /// Creates the viewer with the page's parameters for a sample BLOB and shows it.
+    /// </summary>
+    public uctlViewer Open(string blob, string type, string sides, params string[] more)
+    {
+        Viewer = new uctlViewer();
+        var values = new Dictionary<string, string> {
+            { "DbWebQHostURL", Host }, { "DbWebQURL", "/dbwebq" }, { "SIDValue", "0123456789tester" },
+            { "DocIdValue", "INVOICES" }, { "BLOBValue", blob }, { "BLOBTypeValue", type }, { "MaxNumSides", sides },
+            { "PermsFileName", Host + "/perms.txt" }, { "TagsFileName", Host + "/blobs/" + blob + ".tags" },
+            { "LinksFileName", Host + "/blobs/" + blob + ".links" } };
+        foreach (string pair in more) values[pair.Substring(0, pair.IndexOf('='))] = pair.Substring(pair.IndexOf('=') + 1);
+        foreach (var pair in values)
+            if (pair.Value != null) typeof(uctlViewer).GetProperty(pair.Key).SetValue(Viewer, pair.Value, null);
+        m_form.Width = 1000;
+        m_form.Height = 750;
+        Viewer.Dock = DockStyle.Fill;
+        m_form.Controls.Add(Viewer);
+        m_form.Show();
+        Pump();
+        return Viewer;
+    }
+
+    public static void Pump()
+    {
+        for (int i = 0; i < 20; i++)
+        {
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(10);
+        }
+    }
+
+    public T Field<T>(string name)
+    {
+        return (T)typeof(uctlViewer).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Viewer);
+    }
+
+    public void Click(string button)
+    {
+        Field<ToolStripItem>(button).PerformClick();
+        Pump();
+    }
+
+    public void Dispose()
+    {
+        m_timer.Stop();
+        m_form.Dispose();
+        m_server.Stop();
+        Directory.Delete(Data, true);
+    }
+}
+
+static class FormCollectionExtensions
+{
+    public static IEnumerable<Form> Cast(this FormCollection forms)
+    {
+        foreach (Form form in forms) yield return form;
+    }
+}
