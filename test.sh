@@ -6,7 +6,7 @@ dotnet build DbWebQ.slnx -nologo -v q
 export MONO_IOMAP=all
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
-xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none | tee /tmp/dbwebq-tests.log
+timeout 1500 xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none | tee /tmp/dbwebq-tests.log
 rc=${PIPESTATUS[0]}
 set -e
 total=$(grep -o 'Total: [0-9]*' /tmp/dbwebq-tests.log | tail -1 | grep -o '[0-9]*')

@@ -20,6 +20,7 @@ public class ViewerHarness : IDisposable
     readonly DbWebQServer.Server m_server;
     readonly Form m_form = new Form();
     readonly Timer m_timer = new Timer();
+    readonly HashSet<Form> m_answered = new HashSet<Form>();
 
     public ViewerHarness()
     {
@@ -48,7 +49,7 @@ public class ViewerHarness : IDisposable
     {
         foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
         {
-            if (form == m_form || !form.Visible) continue;
+            if (form == m_form || !form.Visible || !m_answered.Add(form)) continue;
             if (Answer != null && Answer(form)) continue;
             Messages.Add(form.Text + ": " + Texts(form));
             form.Close();

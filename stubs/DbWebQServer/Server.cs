@@ -60,6 +60,7 @@ namespace DbWebQServer
             {
                 Reply reply = Handle(context.Request.Url.AbsolutePath, context.Request.QueryString);
                 context.Response.ContentType = reply.ContentType;
+                context.Response.ContentLength64 = reply.Body.Length;
                 context.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);
             }
             catch (Exception ex)

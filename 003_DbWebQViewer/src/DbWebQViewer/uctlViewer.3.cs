@@ -544,7 +544,7 @@ namespace DbWebQViewer
       // Determine viewer
 
       viewer = DbArchiveLib.Common.BLOBViewer(m_blobtype);
-      if (viewer != 0) 
+      if (!DbArchiveLib.Common.BLOBValid(m_blobtype)) 
       {
         MessageBox.Show("Unable to view document specified by blob " + m_blobvalue + " blob type " + m_blobtype, "View Page", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         return false;
@@ -639,7 +639,7 @@ namespace DbWebQViewer
 
       if (this.wbBlobDisplay1 != null)
       {
-        this.Controls.Remove(this.wbBlobDisplay1);
+        this.splitContainer1.Panel1.Controls.Remove(this.wbBlobDisplay1);
         this.wbBlobDisplay1 = null;
       }
       

@@ -563,6 +563,7 @@ namespace DbWebQViewer
 				int index = -1;
 
 				isFound = false;
+				m_findtext = findText;
 
 				if (findText.Length > rtxtBlobDisplay.Text.Length)
 					return;

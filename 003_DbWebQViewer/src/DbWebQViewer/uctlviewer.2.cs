@@ -514,10 +514,8 @@ namespace DbWebQViewer
 //have to use the save to temp file approach - we can check the call to the viewer anyway here just in case
             if (pdfBlobDisplay == null)
             {
-MessageBox.Show("about to load pdf viewer");
                 if (LoadpdfViewer() == false)
                     return false;
-MessageBox.Show("load pdf viewer success");
             }
             
             // The temp file path is built from m_blobvalue, so repeat views of the same blob use
@@ -527,9 +525,7 @@ MessageBox.Show("load pdf viewer success");
             DbWebQCommon.ImageProcessor objImageProcessor = new DbWebQCommon.ImageProcessor();
             try
             {
-MessageBox.Show("about to download file " + GeneratedTempPDFFile);
                 objImageProcessor.SaveRawFile(HTTPStream, GeneratedTempPDFFile);
-MessageBox.Show("download file success");
             }
             catch (System.Exception exp)
             {
@@ -539,9 +535,7 @@ MessageBox.Show("download file success");
 
             try
             {
-MessageBox.Show("about to load file " + GeneratedTempPDFFile);
                 pdfBlobDisplay.LoadFile(GeneratedTempPDFFile);
-MessageBox.Show("load file success");
                 bSuccess = true;
             }
             catch (System.Exception exp)
@@ -578,7 +572,11 @@ MessageBox.Show("load file success");
             try
             {
 
-                rtxtBlobDisplay.LoadFile(HTTPStream, RichTextBoxStreamType.PlainText);
+                // LoadFile needs the stream's length, which an HTTP stream does not know.
+                MemoryStream objstream = new MemoryStream();
+                HTTPStream.CopyTo(objstream);
+                objstream.Position = 0;
+                rtxtBlobDisplay.LoadFile(objstream, RichTextBoxStreamType.PlainText);
                 bSuccess = true;
             }
             catch (System.Exception exp)
@@ -652,7 +650,7 @@ MessageBox.Show("load file success");
         {
             int n = 0;
             wbBlobDisplay1 = new WebBrowser();
-            this.Controls.Add(wbBlobDisplay1);
+            this.splitContainer1.Panel1.Controls.Add(wbBlobDisplay1);
             wbBlobDisplay1.Left = ClientRectangle.Left;
             wbBlobDisplay1.Width = ClientRectangle.Width;
             if (tbDisplay.Visible)
@@ -665,6 +663,7 @@ MessageBox.Show("load file success");
             if (n > 0)
                 wbBlobDisplay1.Height = n;
             wbBlobDisplay1.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+            wbBlobDisplay1.Dock = DockStyle.Fill;
         }
         private bool LoadpdfViewer()
         {
@@ -708,6 +707,7 @@ MessageBox.Show("load file success");
             this.splitContainer1.Panel1.Controls.Add(rtxtBlobDisplay);
 
             rtxtBlobDisplay.Disposed += new EventHandler(rtxtBlobDisplay_Disposed);
+            FixSizeRichTextViewer();
          }
         private void LoadDbViewer1()
         {
@@ -854,14 +854,14 @@ MessageBox.Show("load file success");
             }
         }
         /// <summary>
-        /// Viewer 1 is the web browser and 3 the rich text box. Any other value loads an image
-        /// page.
+        /// Viewer 1 (generic) is the PDF control for PDF documents and the web browser for the
+        /// rest, 2 the rich text box (Common.BLOBViewer). Any other value loads an image page.
         /// </summary>
         private bool LoadPage(int npagepos, int rotation, int viewer)
         {
             bool bSuccess = false;
             if (viewer == 1 ||
-                    viewer == 3)
+                    viewer == (int)DbArchiveLib.DbArchiveIF.BlobViewers.VIEWER_TEXT)
             {
                 string url = "";
                 // Every query value is appended as is, with no URL encoding.
@@ -870,7 +870,9 @@ MessageBox.Show("load file success");
                            + "&" + m_blobtypename + "=" + m_blobtypevalue
                            + "&" + m_pageidxname + "=" + npagepos.ToString();
                 
-                if (viewer == 1)
+                if (viewer == 1 && m_blobtype == DbArchiveLib.DbArchiveIF.PDF)
+                    bSuccess = LoadpdfViewPage(url);
+                else if (viewer == 1)
                     bSuccess = LoadWebBrowserPage(url);
                 else
                     bSuccess = LoadrtxtViewPage(url);
