@@ -97,6 +97,9 @@ namespace DbWebQServer
                 case "GETBLOBCACHE": return Side(query["BLOB"], Index(query), null);
                 case "GETBLOBCONVERT": return Side(query["BLOB"], Index(query), query["USAGE"]);
                 case "GETDL": return Text(File.ReadAllText(DocumentList(query["BLOB"])));
+                case "GETANNOTATIONS": return Text(string.Join("\f", Annotations(query["BLOB"])) + "\f");
+                case "CREATEANNOTATION": return CreateAnnotation(query["BLOB"], query);
+                case "EDITANNOTATIONS": return EditAnnotations(query["BLOB"], query);
                 default: return Error("Unknown command " + command);
             }
         }
@@ -183,6 +186,85 @@ namespace DbWebQServer
             if (Path.GetExtension(file).ToLower() == ".tif")
                 return new Reply("image/tiff", TiffFrame(file, frame));
             return new Reply(ContentType(file), File.ReadAllBytes(file));
+        }
+
+        /// <summary>
+        /// A BLOB's annotations are kept in blobs/&lt;BLOB&gt;.annotations in the form GETANNOTATIONS
+        /// sends: records separated by form feeds, each a KEY:VALUE line per field.
+        /// </summary>
+        string AnnotationFile(string blob)
+        {
+            Blob(blob);
+            return Path.Combine(m_data, "blobs", blob + ".annotations");
+        }
+
+        List<string> Annotations(string blob)
+        {
+            string file = AnnotationFile(blob);
+            if (!File.Exists(file)) return new List<string>();
+            return File.ReadAllText(file).Split('\f').Where(r => r.Trim() != "").ToList();
+        }
+
+        static string Escape(string value)
+        {
+            return (value ?? "").Replace("\r", "\\r").Replace("\n", "\\n");
+        }
+
+        Reply CreateAnnotation(string blob, NameValueCollection query)
+        {
+            List<string> records = Annotations(blob);
+            List<string> lines = new List<string>();
+            for (int i = 0; query["T" + i + "F"] != null; i++)
+                lines.Add(query["T" + i + "F"] + ":" + Escape(query["T" + i + "V"]));
+            records.Add(string.Join("\n", lines));
+            File.WriteAllText(AnnotationFile(blob), string.Join("\f", records));
+            return Text("Annotation created");
+        }
+
+        static readonly Dictionary<string, string> EditFields = new Dictionary<string, string> {
+            { "4", "VALUE" }, { "6", "XPOS" }, { "7", "YPOS" }, { "8", "WIDTH" }, { "9", "HEIGHT" } };
+
+        /// <summary>
+        /// Entry n is D&lt;n&gt;T&lt;t&gt;F/V pairs: DEL with a position deletes, the edit fields
+        /// with POS update. Positions index the list as the client holds it, so they are all
+        /// resolved before any record is removed.
+        /// </summary>
+        Reply EditAnnotations(string blob, NameValueCollection query)
+        {
+            List<string> records = Annotations(blob);
+            HashSet<int> deleted = new HashSet<int>();
+            for (int n = 0; query["D" + n + "T0F"] != null; n++)
+            {
+                string entry = "D" + n + "T";
+                Dictionary<string, string> fields = new Dictionary<string, string>();
+                int position = -1;
+                for (int t = 0; query[entry + t + "F"] != null; t++)
+                {
+                    string field = query[entry + t + "F"].ToUpper(), value = query[entry + t + "V"];
+                    if (field == "DEL" || field == "POS")
+                    {
+                        if (!int.TryParse(value, out position) || position < 0 || position >= records.Count)
+                            throw new Exception("No annotation at position " + value);
+                        if (field == "DEL") deleted.Add(position);
+                    }
+                    else if (EditFields.ContainsKey(field))
+                        fields[EditFields[field]] = Escape(value);
+                }
+                if (fields.Count > 0 && position >= 0)
+                {
+                    List<string> lines = records[position].Split('\n').ToList();
+                    foreach (var field in fields)
+                    {
+                        int line = lines.FindIndex(l => l.StartsWith(field.Key + ":", StringComparison.OrdinalIgnoreCase));
+                        if (line < 0) lines.Add(field.Key + ":" + field.Value);
+                        else lines[line] = field.Key + ":" + field.Value;
+                    }
+                    records[position] = string.Join("\n", lines);
+                }
+            }
+            records = records.Where((record, index) => !deleted.Contains(index)).ToList();
+            File.WriteAllText(AnnotationFile(blob), string.Join("\f", records));
+            return Text("Annotations saved");
         }
 
         static byte[] TiffFrame(string file, int index)

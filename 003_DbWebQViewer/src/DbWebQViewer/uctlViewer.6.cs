@@ -272,6 +272,7 @@ namespace DbWebQViewer
 
 				if (lvAnnotations.SelectedItems.Count == 0) return;
 				ListViewItem objlstviewitem = lvAnnotations.SelectedItems[0];
+				int nrow = objlstviewitem.Index;
 				// The list item's Tag holds the annotation's index in m_annotations, not its row
 				// in the list view. Hidden or deleted annotations can make the two differ.
 				if (int.TryParse(objlstviewitem.Tag.ToString(), out apos) == false) return;
@@ -292,7 +293,7 @@ namespace DbWebQViewer
 
 				SaveAnnotations();
 				RefreshVisibleAnnotListView();
-				SelectAnnotationInLv(apos);
+				SelectAnnotationInLv(nrow);
 			}
 
 			private void mnuitAnnotDelete_Click(object sender, EventArgs e)
@@ -644,6 +645,7 @@ namespace DbWebQViewer
 				if (bshow && tbbtnDisplayAnnotations.Checked && AnnotationsEnabled()
 					&& (tbbtnAnnotationTable.Checked || !GraphicalAnnotationsMode()))
 				{
+					UpdateAnnotListView();
 					timer2.Enabled = true;
 					return;
 				}

@@ -453,6 +453,7 @@ namespace DbWebQViewer {
 			this.lvAnnotations.TabIndex = 0;
 			this.lvAnnotations.UseCompatibleStateImageBehavior = false;
 			this.lvAnnotations.View = View.Details;
+			this.lvAnnotations.ContextMenuStrip = this.mnurcAnnotLv;
 			this.lvAnnotations.ColumnWidthChanged += new ColumnWidthChangedEventHandler(this.lvAnnotations_ColumnWidthChanged);
 			// 
 			// splitter1

@@ -62,7 +62,7 @@ namespace DbWebQViewer
             string cname = "";
             string ctag = "";
             string inikey;
-            string sectionname = "HKEY_CURRENT_USER\\Software\\Version One\\DbWebQ\\MainForm\\AnnotationListColumns\\";
+            string sectionname = "HKEY_CURRENT_USER\\Software\\ElviRa\\DbWebQ\\MainForm\\AnnotationListColumns\\";
 
             // The registry key uses the tag, so renaming a display name keeps saved widths.
             cname = "Number"; //ctag is alias for 'columnname' in case column 'displayname' must change in future
