@@ -3,7 +3,8 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build DbWebQ.slnx -nologo -v q
-export MONO_IOMAP=all
+make -s -C stubs
+export MONO_IOMAP=all LD_LIBRARY_PATH=$PWD/stubs/lib PATH=$PWD/stubs/bin:$PATH
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
 timeout 1500 xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none | tee /tmp/dbwebq-tests.log

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -95,6 +96,44 @@ public class ViewerHarness : IDisposable
             Application.DoEvents();
             System.Threading.Thread.Sleep(10);
         }
+    }
+
+    /// <summary>
+    /// Changes a setting of the served dbclient.dbini before the viewer is opened.
+    /// </summary>
+    public void Setting(string name, string value)
+    {
+        string ini = Path.Combine(Data, "dbclient.dbini");
+        File.WriteAllText(ini, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(ini), "(?m)^" + name + "=.*$", name + "=" + value));
+    }
+
+    /// <summary>
+    /// The outbox files the stand-in server wrote for a command.
+    /// </summary>
+    public string[] Outbox(string command)
+    {
+        string folder = Path.Combine(Data, "outbox");
+        return Directory.Exists(folder) ? Directory.GetFiles(folder, command + "-*").Select(File.ReadAllText).ToArray() : new string[0];
+    }
+
+    /// <summary>
+    /// Answers the first visible dialog of a type: sets the named text boxes and checks the named
+    /// check boxes, then clicks the named button.
+    /// </summary>
+    public static Func<Form, bool> Fill(string form, string button, params string[] values)
+    {
+        return dialog =>
+        {
+            if (dialog.Name != form) return false;
+            foreach (string pair in values)
+            {
+                Control control = dialog.Controls.Find(pair.Substring(0, pair.IndexOf('=')), true)[0];
+                if (control is CheckBox) ((CheckBox)control).Checked = pair.EndsWith("=true");
+                else control.Text = pair.Substring(pair.IndexOf('=') + 1);
+            }
+            ((Button)dialog.Controls.Find(button, true)[0]).PerformClick();
+            return true;
+        };
     }
 
     public T Field<T>(string name)

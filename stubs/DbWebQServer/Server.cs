@@ -100,6 +100,12 @@ namespace DbWebQServer
                 case "GETANNOTATIONS": return Text(string.Join("\f", Annotations(query["BLOB"])) + "\f");
                 case "CREATEANNOTATION": return CreateAnnotation(query["BLOB"], query);
                 case "EDITANNOTATIONS": return EditAnnotations(query["BLOB"], query);
+                case "MAILLOOKUP":
+                case "FAXLOOKUP": return Text("lookup\f" + Lookup(query));
+                case "SVRMAIL":
+                case "SVRFAX":
+                case "SVRPRINT": return Outbox(command.ToUpper(), query);
+                case "UNPACK": return Unpack(query);
                 default: return Error("Unknown command " + command);
             }
         }
@@ -183,9 +189,172 @@ namespace DbWebQServer
                 if (index > sides.Count) throw new Exception("Page " + index + " out of range");
                 file = sides[index - 1];
             }
+            if (usage != null && usage.ToUpper() == "PDF")
+                return new Reply("application/pdf", Pdf(Directory.Exists(Blob(blob)) ? ListSides(blob) : new List<string> { file }));
+            if (usage != null && usage.ToUpper() == "FAX" && IsImage(file))
+                return new Reply("image/tiff", Fax(TiffFrame(file, frame)));
             if (Path.GetExtension(file).ToLower() == ".tif")
                 return new Reply("image/tiff", TiffFrame(file, frame));
             return new Reply(ContentType(file), File.ReadAllBytes(file));
+        }
+
+        static bool IsImage(string file)
+        {
+            return ContentType(file).StartsWith("image/");
+        }
+
+        /// <summary>
+        /// Runs one of libtiff's tools; a failure becomes the request's error.
+        /// </summary>
+        static void Tool(string name, string arguments)
+        {
+            System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo(name, arguments);
+            start.UseShellExecute = false;
+            start.RedirectStandardError = true;
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(start))
+            {
+                string error = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                if (process.ExitCode != 0) throw new Exception(name + " failed: " + error);
+            }
+        }
+
+        /// <summary>
+        /// A page as a 1-bit CCITT G4 fax TIFF: greyed by tiff2bw, dithered by tiffdither.
+        /// </summary>
+        static byte[] Fax(byte[] tiff)
+        {
+            string colour = Path.GetTempFileName(), grey = Path.GetTempFileName(), fax = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(colour, tiff);
+                Tool("tiff2bw", colour + " " + grey);
+                Tool("tiffdither", "-c g4 " + grey + " " + fax);
+                return File.ReadAllBytes(fax);
+            }
+            finally
+            {
+                File.Delete(colour); File.Delete(grey); File.Delete(fax);
+            }
+        }
+
+        /// <summary>
+        /// The whole document as one PDF: its TIFF pages joined by tiffcp and converted by tiff2pdf;
+        /// a stored PDF is sent as it is.
+        /// </summary>
+        static byte[] Pdf(List<string> files)
+        {
+            if (files.Count == 1 && Path.GetExtension(files[0]).ToLower() == ".pdf") return File.ReadAllBytes(files[0]);
+            if (files.Any(f => Path.GetExtension(f).ToLower() != ".tif")) throw new Exception("Only TIFF documents convert to PDF");
+            string joined = Path.GetTempFileName(), pdf = Path.GetTempFileName();
+            try
+            {
+                Tool("tiffcp", "-c lzw " + string.Join(" ", files.Select(f => "\"" + f + "\"")) + " " + joined);
+                Tool("tiff2pdf", "-o " + pdf + " " + joined);
+                return File.ReadAllBytes(pdf);
+            }
+            finally
+            {
+                File.Delete(joined); File.Delete(pdf);
+            }
+        }
+
+        /// <summary>
+        /// The tags a request names, T&lt;i&gt;F/T&lt;i&gt;V.
+        /// </summary>
+        static Dictionary<string, string> Tags(NameValueCollection query)
+        {
+            Dictionary<string, string> tags = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; query["T" + i + "F"] != null; i++) tags[query["T" + i + "F"]] = query["T" + i + "V"];
+            return tags;
+        }
+
+        /// <summary>
+        /// lookup.txt holds records separated by empty lines: a NAME:VALUE line giving the tag
+        /// that selects the record, then the KEY:VALUE lines to answer with. No match answers with
+        /// no lines.
+        /// </summary>
+        string Lookup(NameValueCollection query)
+        {
+            Dictionary<string, string> tags = Tags(query);
+            string file = Path.Combine(m_data, "lookup.txt");
+            if (!File.Exists(file)) return "";
+            foreach (string record in File.ReadAllText(file).Replace("\r", "").Split(new[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] lines = record.Trim('\n').Split('\n');
+                int cut = lines[0].IndexOf(':');
+                string value;
+                if (cut > 0 && tags.TryGetValue(lines[0].Substring(0, cut), out value) && value == lines[0].Substring(cut + 1))
+                    return string.Join("\n", lines.Skip(1)) + "\n";
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// The server mails, faxes or prints nothing: the request is written to outbox/ as
+        /// NAME=VALUE lines.
+        /// </summary>
+        Reply Outbox(string command, NameValueCollection query)
+        {
+            string folder = Path.Combine(m_data, "outbox");
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, command + "-" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".txt");
+            File.WriteAllLines(file, query.AllKeys.Select(key => key + "=" + query[key]));
+            return Text(command + " recorded");
+        }
+
+        /// <summary>
+        /// Finds the document of a type (DocId) whose tags hold all the given values, and answers
+        /// with the OBJECT/PARAM block a view page hosts the viewer with.
+        /// </summary>
+        Reply Unpack(NameValueCollection query)
+        {
+            Dictionary<string, string> tags = Tags(query);
+            List<string> found = new List<string>();
+            foreach (string tagfile in Directory.GetFiles(Path.Combine(m_data, "blobs"), "*.tags"))
+            {
+                string[] lines = File.ReadAllLines(tagfile);
+                if (lines.Length == 0 || lines[0] != query["DocId"]) continue;
+                Dictionary<string, string> stored = lines.Skip(1).Where(l => l.Contains(':'))
+                    .ToDictionary(l => l.Substring(0, l.IndexOf(':')), l => l.Substring(l.IndexOf(':') + 1), StringComparer.OrdinalIgnoreCase);
+                string value;
+                if (tags.All(t => stored.TryGetValue(t.Key, out value) && value == t.Value)) found.Add(Path.GetFileNameWithoutExtension(tagfile));
+            }
+            StringBuilder xml = new StringBuilder("<DOCUMENTS>");
+            if (found.Count == 0)
+                xml.Append("<DOCUMENTS_INFO DOCUMENT_COUNT=\"-1\" DOCUMENT_ERROR=\"no " + query["DocId"] + " document has " + string.Join(", ", tags.Select(t => t.Key + " " + t.Value)) + "\"/>");
+            else
+                xml.Append("<DOCUMENTS_INFO DOCUMENT_COUNT=\"" + found.Count + "\"/>");
+            if (found.Count == 1)
+            {
+                string blob = found[0], file = Blob(blob);
+                bool list = Directory.Exists(file);
+                int sides = list ? ListSides(blob).Count : IsImage(file) ? FrameCount(file) : 1;
+                string type = list ? "255" : TypeOf(file);
+                xml.Append("<OBJECT>");
+                foreach (var param in new[] { new[] { "BLOBVALUE", blob }, new[] { "BLOBTYPEVALUE", type }, new[] { "MAXNUMSIDES", sides.ToString() }, new[] { "EXTN", list ? "" : Path.GetExtension(file) } })
+                    xml.Append("<PARAM NAME=\"" + param[0] + "\" VALUE=\"" + param[1] + "\"/>");
+                xml.Append("</OBJECT>");
+            }
+            return new Reply("text/xml", Encoding.UTF8.GetBytes(xml.Append("</DOCUMENTS>").ToString()));
+        }
+
+        static string TypeOf(string file)
+        {
+            switch (Path.GetExtension(file).ToLower())
+            {
+                case ".tif": return "2";
+                case ".txt": return "3";
+                case ".pdf": return "8";
+                case ".html": return "9";
+                case ".xml": return "10";
+                default: return "11";
+            }
+        }
+
+        static int FrameCount(string file)
+        {
+            using (Image image = Image.FromFile(file)) return image.GetFrameCount(FrameDimension.Page);
         }
 
         /// <summary>
@@ -273,9 +442,10 @@ namespace DbWebQServer
             {
                 if (index > image.GetFrameCount(FrameDimension.Page)) throw new Exception("Page " + index + " out of range");
                 image.SelectActiveFrame(FrameDimension.Page, index - 1);
-                using (Bitmap frame = new Bitmap(image))
+                using (Bitmap frame = new Bitmap(image.Width, image.Height, PixelFormat.Format24bppRgb))
                 using (MemoryStream stream = new MemoryStream())
                 {
+                    using (Graphics graphics = Graphics.FromImage(frame)) graphics.DrawImage(image, 0, 0, image.Width, image.Height);
                     frame.Save(stream, ImageFormat.Tiff);
                     return stream.ToArray();
                 }

@@ -359,12 +359,12 @@ namespace DbWebQViewer
             
             if (m_dbinisettings.EmailLookupEnabled)
             {
-                // The lookup is optional. It may fill in the recipients, the update list and the
-                // subject.
+                // The lookup is optional. The looked-up address becomes the recipient (MAILADDR),
+                // the name the update list, and the subject the subject.
                 strresdata = LookupExecute("MAILLOOKUP");//do a lookup to get default email
-                GetLookedUpMail(strresdata, ref disptolist, ref updatelist, ref dispsubject);
+                GetLookedUpMail(strresdata, ref updatelist, ref disptolist, ref dispsubject);
             }
-            // When the lookup gives no To address, the update list is used as the recipients.
+            // When the lookup gives no To address, the update list (the name) is used instead.
             if (string.IsNullOrEmpty(disptolist))
             {
                 if (!string.IsNullOrEmpty(updatelist))
@@ -939,7 +939,7 @@ namespace DbWebQViewer
                         "&" + m_sidname + "=" + m_sidvalue +
                         "&" + m_blobname + "=" + m_blobvalue +
                         "&" + m_blobtypename + "=" + m_blobtypevalue +
-                        "&" + m_pageidxname + "=" + m_pagepos +
+                        "&" + m_pageidxname + "=" + idx.ToString() +
                         "&USAGE=FAX";
                 }
                 else

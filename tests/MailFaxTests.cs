@@ -1,0 +1,144 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+public class MailFaxTests
+{
+    // The outbox of a stand-in, set through its environment variable, emptied per test.
+    static string Outbox(string variable)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "dbwebq-outbox-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable(variable, folder);
+        return folder;
+    }
+
+    static Size[] Pages(string tiff)
+    {
+        using (var image = Image.FromStream(new MemoryStream(File.ReadAllBytes(tiff))))
+            return Enumerable.Range(0, image.GetFrameCount(FrameDimension.Page))
+                .Select(i => { image.SelectActiveFrame(FrameDimension.Page, i); return image.Size; }).ToArray();
+    }
+
+    static string[] Sent(string outbox, string pattern)
+    {
+        for (int i = 0; i < 100 && !(Directory.Exists(outbox) && Directory.GetFiles(outbox, pattern, SearchOption.AllDirectories).Any()); i++)
+            ViewerHarness.Pump();
+        return Directory.GetFiles(outbox, pattern, SearchOption.AllDirectories);
+    }
+
+    static readonly Size Portrait = new Size(425, 550), Landscape = new Size(550, 425);
+
+    [Fact]
+    public void ClientMailOfTheDocumentSendsOneJoinedAttachmentWithEverySide()
+    {
+        string outbox = Outbox("DBMAPI_OUTBOX");
+        using (var h = new ViewerHarness())
+        {
+            h.Open("1001", "2", "3");
+            h.Click("tbmnuMailDocument");
+            string message = File.ReadAllText(Assert.Single(Sent(outbox, "message.txt")));
+            Assert.Contains("Address: alice@example.com", message);
+            Assert.Equal(new[] { Portrait, Portrait, Landscape }, Pages(Assert.Single(Sent(outbox, "*.tif"))));
+        }
+    }
+
+    [Fact]
+    public void ClientMailOfTheSelectionSendsTheCurrentSide()
+    {
+        string outbox = Outbox("DBMAPI_OUTBOX");
+        using (var h = new ViewerHarness())
+        {
+            h.Open("1001", "2", "3");
+            h.Click("tbbtnLast");
+            h.Click("tbmnuMailSelection");
+            Assert.Equal(new[] { Landscape }, Pages(Assert.Single(Sent(outbox, "*.tif"))));
+        }
+    }
+
+    [Fact]
+    public void ServerMailSendsTheLookedUpAddress()
+    {
+        using (var h = new ViewerHarness())
+        {
+            h.Setting("EmailType", "SERVER");
+            h.Open("1001", "2", "3");
+            string to = null;
+            h.Answer = form => { if (form.Name == "frmEmail") to = form.Controls.Find("txtTo", true)[0].Text; return ViewerHarness.Fill("frmEmail", "cmdOK")(form); };
+            h.Click("tbbtnMail");
+            Assert.Equal("alice@example.com", to);
+            string mail = Assert.Single(h.Outbox("SVRMAIL"));
+            Assert.Contains("MAILADDR=alice@example.com", mail);
+            Assert.Contains("MAILSUB=Invoice 5001 for account A100", mail);
+        }
+    }
+
+    [Fact]
+    public void LookupParserTakesTheFirstOccurrenceOfEachKey()
+    {
+        using (var h = new ViewerHarness())
+        {
+            h.Open("1001", "2", "3");
+            object[] args = { "header\fMAIL_NAME:first\nmail_name:second\nMAIL_ADDRESS:a@b\r\nMAIL_ADDRESS:c@d", "", "", "keep" };
+            typeof(DbWebQViewer.uctlViewer).GetMethod("GetLookedUpMail", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(h.Viewer, args);
+            Assert.Equal(new object[] { "first", "a@b", "keep" }, args.Skip(1));
+        }
+    }
+
+    static void FaxProgram(string path)
+    {
+        QuaneRo.RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\VB and VBA Program Settings\\dbclient\\general", "fax_executable_path", path);
+    }
+
+    [Fact]
+    public void ClientFaxOfTheDocumentNamesOneJoinedTiffWithEverySideInOrder()
+    {
+        string outbox = Outbox("DBFAX_OUTBOX");
+        FaxProgram(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(MailFaxTests).Assembly.Location), "../../../stubs/bin/dbfax")));
+        using (var h = new ViewerHarness())
+        {
+            h.Open("1001", "2", "3");
+            // From the last side, the first page is still fetched converted as side 1.
+            h.Click("tbbtnLast");
+            h.Click("tbmnuFaxDocument");
+            string request = File.ReadAllText(Sent(outbox, "request.txt").Single());
+            Assert.Contains("cAlice Smith", request);
+            string tiff = Sent(outbox, "*.tif").Single();
+            Assert.Contains("+", request);
+            Assert.Equal(new[] { new Size(425, 549), Portrait, Landscape }.Select(s => s.Width), Pages(tiff).Select(s => s.Width));
+        }
+    }
+
+    [Fact]
+    public void ClientFaxOfTheSelectionSendsTheCurrentSide()
+    {
+        string outbox = Outbox("DBFAX_OUTBOX");
+        FaxProgram(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(MailFaxTests).Assembly.Location), "../../../stubs/bin/dbfax")));
+        using (var h = new ViewerHarness())
+        {
+            h.Open("1001", "2", "3");
+            h.Click("tbbtnLast");
+            h.Click("tbmnuFaxSelection");
+            Assert.Equal(new[] { 550 }, Pages(Sent(outbox, "*.tif").Single()).Select(s => s.Width));
+        }
+    }
+
+    [Fact]
+    public void ServerFaxSendsTheDialogsValues()
+    {
+        using (var h = new ViewerHarness())
+        {
+            h.Setting("FaxType", "SERVER");
+            h.Open("1001", "2", "3");
+            h.Answer = ViewerHarness.Fill("frmFax", "cmdOK", "txtNumber=01632 960001", "txtCompany=Other Co");
+            h.Click("tbbtnFax");
+            string fax = Assert.Single(h.Outbox("SVRFAX"));
+            Assert.Contains("FAXNAME=Alice Smith", fax);
+            Assert.Contains("FAXNO=01632 960001", fax);
+            Assert.Contains("FAXCO=Other Co", fax);
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DbPrint;
+using Xunit;
+
+public class PrintTests
+{
+    // The pages a print job renders, kept as images instead of going to a printer.
+    static Bitmap[] Render(PrintDocument document)
+    {
+        var preview = new PreviewPrintController();
+        document.PrintController = preview;
+        document.Print();
+        return preview.GetPreviewPageInfo().Select(p => new Bitmap(p.Image)).ToArray();
+    }
+
+    static Color Middle(Bitmap page)
+    {
+        return page.GetPixel(page.Width / 2, page.Height / 3);
+    }
+
+    [Fact]
+    public void PrintHandlerPrintsTheQueuedSidesInOrder()
+    {
+        using (var h = new ViewerHarness())
+        {
+            TestData.TiffFile(Path.Combine(h.Data, "blobs/2001.tif"), new Size(60, 80), new Size(60, 80), new Size(60, 80));
+            var handler = new DbPrintHandler();
+            foreach (int side in new[] { 3, 1 })
+                handler.AddURLRef(h.Host + "/dbwebq?DbQCMD=GETBLOBCACHE&BLOB=2001&PAGEIDX=" + side, (int)DbPrintType.MULTIPAGETIFF);
+            Bitmap[] pages = Render(handler);
+            Assert.Equal(2, pages.Length);
+            Assert.Equal(20, Middle(pages[0]).R);
+            Assert.Equal(0, Middle(pages[1]).R);
+        }
+    }
+
+    [Fact]
+    public void TextJobPrintsTheLinesOfTheText()
+    {
+        using (var h = new ViewerHarness())
+        {
+            var handler = new DbPrintHandler();
+            handler.AddURLRef(h.Host + "/dbwebq?DbQCMD=GETBLOBCACHE&BLOB=1003&PAGEIDX=1", (int)DbPrintType.TEXT);
+            Assert.Single(Render(handler));
+            var lines = (System.Collections.ArrayList)typeof(DbPrintHandler).GetField("m_readlines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(handler);
+            Assert.Equal(File.ReadAllLines(Path.Combine(h.Data, "blobs/1003.txt")).Select(l => l.TrimEnd()), lines.Cast<string>().Select(l => l.TrimEnd()));
+        }
+    }
+
+    [Fact]
+    public void ServerPrintSendsThePrinterTheDialogReturned()
+    {
+        using (var h = new ViewerHarness())
+        {
+            h.Setting("PrintImageType", "SERVER");
+            h.Open("1001", "2", "3");
+            h.Answer = ViewerHarness.Fill("frmPrint", "cmdCancel");
+            h.Click("tbbtnPrint");
+            Assert.Empty(h.Outbox("SVRPRINT"));
+            h.Answer = ViewerHarness.Fill("frmPrint", "cmdOK", "txtPrinter=Office");
+            h.Click("tbbtnPrint");
+            Assert.Contains("PRNSVR=Office", Assert.Single(h.Outbox("SVRPRINT")));
+        }
+    }
+
+    [Fact]
+    public void OptionsPrintAnnotationsChoiceIsReadBack()
+    {
+        using (var h = new ViewerHarness())
+        {
+            h.Open("1001", "2", "3");
+            try
+            {
+                h.Answer = ViewerHarness.Fill("frmOptions", "btnOK", "chkAnnotPrint=true");
+                h.Click("tbbtnOptions");
+                h.Open("1001", "2", "3");
+                Assert.True(h.Field<bool>("m_gbPrintAnnotations"));
+            }
+            finally
+            {
+                QuaneRo.RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\ElviRa\\DbWebQ\\Settings", "PrintAnnotations", "False");
+            }
+        }
+    }
+}
