@@ -4,7 +4,15 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build DbWebQ.slnx -nologo -v q >/dev/null
-export MONO_IOMAP=all
+make -s -C stubs
+stubs/printer.sh || echo "no CUPS printer: printing needs cups and printer-driver-cups-pdf" >&2
+export MONO_IOMAP=all LD_LIBRARY_PATH=$PWD/stubs/lib PATH=$PWD/stubs/bin:$PATH
+# The fax program is named in the registry, which mono keeps under ~/.mono/registry.
+reg="$HOME/.mono/registry/CurrentUser/software/vb and vba program settings/dbclient/general"
+if [ ! -f "$reg/values.xml" ]; then
+  mkdir -p "$reg"
+  printf '<values>\n<value name="fax_executable_path"\ntype="string">%s</value>\n</values>\n' "$PWD/stubs/bin/dbfax" > "$reg/values.xml"
+fi
 port=${DBWEBQ_PORT:-8088}
 data=${DBWEBQ_DATA:-stubs/DbWebQServer/data}
 blob=${1:-1001}; type=${2:-2}; sides=${3:-3}; shift $(( $# < 3 ? $# : 3 ))

@@ -17,6 +17,7 @@ public class ViewerHarness : IDisposable
     public readonly string Host;
     public readonly List<string> Messages = new List<string>();
     public Func<Form, bool> Answer;
+    public Action<uctlViewer> Before;
     public uctlViewer Viewer;
     readonly DbWebQServer.Server m_server;
     readonly Form m_form = new Form();
@@ -84,6 +85,7 @@ public class ViewerHarness : IDisposable
         m_form.Height = 750;
         Viewer.Dock = DockStyle.Fill;
         m_form.Controls.Add(Viewer);
+        if (Before != null) Before(Viewer);
         m_form.Show();
         Pump();
         return Viewer;

@@ -94,7 +94,7 @@ namespace DbWebQServer
             }
             switch (command.ToUpper())
             {
-                case "GETBLOBCACHE": return Side(query["BLOB"], Index(query), null);
+                case "GETBLOBCACHE":
                 case "GETBLOBCONVERT": return Side(query["BLOB"], Index(query), query["USAGE"]);
                 case "GETDL": return Text(File.ReadAllText(DocumentList(query["BLOB"])));
                 case "GETANNOTATIONS": return Text(string.Join("\f", Annotations(query["BLOB"])) + "\f");

@@ -889,7 +889,7 @@ namespace DbWebQViewer
                     {
                         // The joined output is named after BlobValue, which gives one combined
                         // attachment per document.
-                        if (JoinAttachments("" + currentDoc.BlobValue, imgfinal, false, ref error) == false)
+                        if (JoinAttachments("" + currentDoc.BlobValue, imgfinal, m_dbinisettings.UseTifMulti, ref error) == false)
                         {
                             LogMessage("Joining failed: " + error);
                             MessageBox.Show(error, "Email", MessageBoxButtons.OK, MessageBoxIcon.Warning);
