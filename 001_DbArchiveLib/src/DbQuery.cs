@@ -53,7 +53,7 @@ namespace DbArchiveLib
 
                 foreach (string file in dirs)
                 {
-                    dot = file.LastIndexOf("\\");
+                    dot = file.LastIndexOf(Path.DirectorySeparatorChar);
                     if (dot > 0)
                     {
                         filename = file.Substring(dot + 1, file.Length - (dot + 1));
@@ -124,9 +124,8 @@ namespace DbArchiveLib
                 m_blobcontainer.Purge();
                 m_blobcontainer = null;
             }
-            // Reconnects only when both server name and port differ, so a change of just one keeps
-            // the old connection.
-            if ((Connection == 0) || (servername.ToUpper() != Servername.ToUpper() && port != Port))
+            // Reconnects when there is no connection or when the server name or the port differs.
+            if ((Connection == 0) || (servername.ToUpper() != Servername.ToUpper() || port != Port))
             {
                 nret = RemoteConnect(servername, port);
                 if (nret == 0)
@@ -174,7 +173,7 @@ namespace DbArchiveLib
                 m_blobcontainer = null;
             }
 
-            if (Connection == 0 || (servername.ToUpper() != Servername.ToUpper()) && (port != Port))
+            if (Connection == 0 || (servername.ToUpper() != Servername.ToUpper()) || (port != Port))
             {
                 nret = RemoteConnect(servername, port);
                 if (nret == 0)

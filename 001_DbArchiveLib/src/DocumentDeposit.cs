@@ -410,7 +410,7 @@ namespace DbArchiveLib
                 //
                 // tags and status information
                 //
-                vresults = results.Substring(0, sepindex - 1);
+                vresults = results.Substring(0, sepindex);
                 // The status part starts after the form feed, with leading whitespace removed.
                 lookupresults = (results.Substring(
                 sepindex + 1, results.Length - (sepindex + 1))).TrimStart(null);
