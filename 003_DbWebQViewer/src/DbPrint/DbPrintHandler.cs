@@ -350,6 +350,21 @@ namespace DbPrint
         }
 
         //C#
+        private static RectangleF PrintBounds(PrintPageEventArgs e)
+        {
+            // The visible clip in the current (possibly rotated) coordinates. Mono's printer
+            // graphics report it empty, so there the page bounds are taken through the inverse of
+            // the current transform instead.
+            RectangleF bounds = e.Graphics.VisibleClipBounds;
+            if (!bounds.IsEmpty) return bounds;
+            PointF[] corners = { new PointF(e.PageBounds.Left, e.PageBounds.Top), new PointF(e.PageBounds.Right, e.PageBounds.Bottom) };
+            System.Drawing.Drawing2D.Matrix transform = e.Graphics.Transform;
+            transform.Invert();
+            transform.TransformPoints(corners);
+            return RectangleF.FromLTRB(Math.Min(corners[0].X, corners[1].X), Math.Min(corners[0].Y, corners[1].Y),
+                Math.Max(corners[0].X, corners[1].X), Math.Max(corners[0].Y, corners[1].Y));
+        }
+        //C#
         private bool CreateImageFromRef(string strref, int nlocation, ref Image image, ref FrameDimension framedimensions, ref int pagescount)
         {
             // Fills image, framedimensions and pagescount. On failure it shows and logs the
@@ -824,7 +839,7 @@ namespace DbPrint
 
 
                 // Equal width and height count as portrait.
-                if (e.Graphics.VisibleClipBounds.Size.Width > e.Graphics.VisibleClipBounds.Size.Height) isprintlandscape = true;
+                if (PrintBounds(e).Width > PrintBounds(e).Height) isprintlandscape = true;
                 if (bitmap.Size.Width > bitmap.Size.Height) isimagelandscape = true;
 
                 try
@@ -840,7 +855,7 @@ namespace DbPrint
                         e.Graphics.RotateTransform(90);
                     }
                     // if image and page orientation differ the image is rotated.
-                    e.Graphics.DrawImage(bitmap, e.Graphics.VisibleClipBounds);
+                    e.Graphics.DrawImage(bitmap, PrintBounds(e));
                     if (st != null) e.Graphics.Restore(st);
                 }
                 catch (Exception errexception)
