@@ -7,7 +7,8 @@ make -s -C stubs
 export MONO_IOMAP=all LD_LIBRARY_PATH=$PWD/stubs/lib PATH=$PWD/stubs/bin:$PATH
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
-timeout 1500 xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none | tee /tmp/dbwebq-tests.log
+# A fresh home gives the tests an empty mono registry (~/.mono/registry).
+HOME=$(mktemp -d) timeout 1500 xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none | tee /tmp/dbwebq-tests.log
 rc=${PIPESTATUS[0]}
 set -e
 total=$(grep -o 'Total: [0-9]*' /tmp/dbwebq-tests.log | tail -1 | grep -o '[0-9]*')
