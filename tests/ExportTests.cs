@@ -12,43 +12,28 @@ public class ExportTests
         return new[] { "DbQCmdValue=" + command, "TagNames=ACCOUNT", "TagValues=" + values, "BLOBValue=", "BLOBTypeValue=" };
     }
 
-    static string[] Sent(string outbox, string pattern)
-    {
-        for (int i = 0; i < 100 && !(Directory.Exists(outbox) && Directory.GetFiles(outbox, pattern, SearchOption.AllDirectories).Any()); i++)
-            ViewerHarness.Pump();
-        return Directory.Exists(outbox) ? Directory.GetFiles(outbox, pattern, SearchOption.AllDirectories) : new string[0];
-    }
-
-    static string Outbox(string variable)
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "dbwebq-outbox-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable(variable, folder);
-        return folder;
-    }
-
     [Fact]
     public void TwoDocumentsEndInOneMailWithBothDocumentsAttachments()
     {
-        string outbox = Outbox("DBMAPI_OUTBOX");
+        string outbox = ViewerHarness.NewOutbox("DBMAPI_OUTBOX");
         using (var h = new ViewerHarness())
         {
             h.Open("", "", "", Selection("MULTIEMAIL", "A100;A200"));
-            Assert.Equal(new[] { "1001.tif", "1002.tif" }, Sent(outbox, "*.tif").Select(Path.GetFileName).OrderBy(n => n));
-            Assert.Single(Sent(outbox, "message.txt"));
+            Assert.Equal(new[] { "1001.tif", "1002.tif" }, ViewerHarness.Sent(outbox, "*.tif").Select(Path.GetFileName).OrderBy(n => n));
+            Assert.Single(ViewerHarness.Sent(outbox, "message.txt"));
         }
     }
 
     [Fact]
     public void TwoDocumentsEndInOneFaxRequestWithAllPagesInOrder()
     {
-        string outbox = Outbox("DBFAX_OUTBOX");
-        QuaneRo.RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\VB and VBA Program Settings\\dbclient\\general", "fax_executable_path",
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ExportTests).Assembly.Location), "../../../stubs/bin/dbfax")));
+        string outbox = ViewerHarness.NewOutbox("DBFAX_OUTBOX");
+        ViewerHarness.UseFaxProgram();
         using (var h = new ViewerHarness())
         {
             h.Open("", "", "", Selection("MULTIFAX", "A100;A200"));
-            string request = File.ReadAllText(Sent(outbox, "request.txt").Single());
-            string tiff = Sent(outbox, "*.tif").Single();
+            string request = File.ReadAllText(ViewerHarness.Sent(outbox, "request.txt").Single());
+            string tiff = ViewerHarness.Sent(outbox, "*.tif").Single();
             using (var image = System.Drawing.Image.FromFile(tiff))
             {
                 // 1001's three sides, then 1002's front, back and rotated second sheet.
@@ -90,12 +75,12 @@ public class ExportTests
     [Fact]
     public void UnknownDocumentStopsTheExportWithItsError()
     {
-        string outbox = Outbox("DBMAPI_OUTBOX");
+        string outbox = ViewerHarness.NewOutbox("DBMAPI_OUTBOX");
         using (var h = new ViewerHarness())
         {
             h.Open("", "", "", Selection("MULTIEMAIL", "A100;A999"));
             Assert.Contains(h.Messages, m => m.Contains("no INVOICES document has ACCOUNT A999"));
-            Assert.Empty(Sent(outbox, "message.txt"));
+            Assert.Empty(ViewerHarness.Sent(outbox, "message.txt"));
         }
     }
 }

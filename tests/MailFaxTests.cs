@@ -8,14 +8,6 @@ using Xunit;
 
 public class MailFaxTests
 {
-    // The outbox of a stand-in, set through its environment variable, emptied per test.
-    static string Outbox(string variable)
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "dbwebq-outbox-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable(variable, folder);
-        return folder;
-    }
-
     static Size[] Pages(string tiff)
     {
         using (var image = Image.FromStream(new MemoryStream(File.ReadAllBytes(tiff))))
@@ -23,39 +15,32 @@ public class MailFaxTests
                 .Select(i => { image.SelectActiveFrame(FrameDimension.Page, i); return image.Size; }).ToArray();
     }
 
-    static string[] Sent(string outbox, string pattern)
-    {
-        for (int i = 0; i < 100 && !(Directory.Exists(outbox) && Directory.GetFiles(outbox, pattern, SearchOption.AllDirectories).Any()); i++)
-            ViewerHarness.Pump();
-        return Directory.GetFiles(outbox, pattern, SearchOption.AllDirectories);
-    }
-
     static readonly Size Portrait = new Size(425, 550), Landscape = new Size(550, 425);
 
     [Fact]
     public void ClientMailOfTheDocumentSendsOneJoinedAttachmentWithEverySide()
     {
-        string outbox = Outbox("DBMAPI_OUTBOX");
+        string outbox = ViewerHarness.NewOutbox("DBMAPI_OUTBOX");
         using (var h = new ViewerHarness())
         {
             h.Open("1001", "2", "3");
             h.Click("tbmnuMailDocument");
-            string message = File.ReadAllText(Assert.Single(Sent(outbox, "message.txt")));
+            string message = File.ReadAllText(Assert.Single(ViewerHarness.Sent(outbox, "message.txt")));
             Assert.Contains("Address: alice@example.com", message);
-            Assert.Equal(new[] { Portrait, Portrait, Landscape }, Pages(Assert.Single(Sent(outbox, "*.tif"))));
+            Assert.Equal(new[] { Portrait, Portrait, Landscape }, Pages(Assert.Single(ViewerHarness.Sent(outbox, "*.tif"))));
         }
     }
 
     [Fact]
     public void ClientMailOfTheSelectionSendsTheCurrentSide()
     {
-        string outbox = Outbox("DBMAPI_OUTBOX");
+        string outbox = ViewerHarness.NewOutbox("DBMAPI_OUTBOX");
         using (var h = new ViewerHarness())
         {
             h.Open("1001", "2", "3");
             h.Click("tbbtnLast");
             h.Click("tbmnuMailSelection");
-            Assert.Equal(new[] { Landscape }, Pages(Assert.Single(Sent(outbox, "*.tif"))));
+            Assert.Equal(new[] { Landscape }, Pages(Assert.Single(ViewerHarness.Sent(outbox, "*.tif"))));
         }
     }
 
@@ -88,25 +73,20 @@ public class MailFaxTests
         }
     }
 
-    static void FaxProgram(string path)
-    {
-        QuaneRo.RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\VB and VBA Program Settings\\dbclient\\general", "fax_executable_path", path);
-    }
-
     [Fact]
     public void ClientFaxOfTheDocumentNamesOneJoinedTiffWithEverySideInOrder()
     {
-        string outbox = Outbox("DBFAX_OUTBOX");
-        FaxProgram(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(MailFaxTests).Assembly.Location), "../../../stubs/bin/dbfax")));
+        string outbox = ViewerHarness.NewOutbox("DBFAX_OUTBOX");
+        ViewerHarness.UseFaxProgram();
         using (var h = new ViewerHarness())
         {
             h.Open("1001", "2", "3");
             // From the last side, the first page is still fetched converted as side 1.
             h.Click("tbbtnLast");
             h.Click("tbmnuFaxDocument");
-            string request = File.ReadAllText(Sent(outbox, "request.txt").Single());
+            string request = File.ReadAllText(ViewerHarness.Sent(outbox, "request.txt").Single());
             Assert.Contains("cAlice Smith", request);
-            string tiff = Sent(outbox, "*.tif").Single();
+            string tiff = ViewerHarness.Sent(outbox, "*.tif").Single();
             Assert.Contains("+", request);
             Assert.Equal(new[] { new Size(425, 549), Portrait, Landscape }.Select(s => s.Width), Pages(tiff).Select(s => s.Width));
         }
@@ -115,14 +95,14 @@ public class MailFaxTests
     [Fact]
     public void ClientFaxOfTheSelectionSendsTheCurrentSide()
     {
-        string outbox = Outbox("DBFAX_OUTBOX");
-        FaxProgram(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(MailFaxTests).Assembly.Location), "../../../stubs/bin/dbfax")));
+        string outbox = ViewerHarness.NewOutbox("DBFAX_OUTBOX");
+        ViewerHarness.UseFaxProgram();
         using (var h = new ViewerHarness())
         {
             h.Open("1001", "2", "3");
             h.Click("tbbtnLast");
             h.Click("tbmnuFaxSelection");
-            Assert.Equal(new[] { 550 }, Pages(Sent(outbox, "*.tif").Single()).Select(s => s.Width));
+            Assert.Equal(new[] { 550 }, Pages(ViewerHarness.Sent(outbox, "*.tif").Single()).Select(s => s.Width));
         }
     }
 

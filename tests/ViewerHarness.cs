@@ -138,6 +138,35 @@ public class ViewerHarness : IDisposable
         };
     }
 
+    /// <summary>
+    /// Points a stand-in's outbox variable at a new empty folder.
+    /// </summary>
+    public static string NewOutbox(string variable)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "dbwebq-outbox-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable(variable, folder);
+        return folder;
+    }
+
+    /// <summary>
+    /// The files a stand-in has written to its outbox, waited for while the UI runs.
+    /// </summary>
+    public static string[] Sent(string outbox, string pattern)
+    {
+        for (int i = 0; i < 100 && !(Directory.Exists(outbox) && Directory.GetFiles(outbox, pattern, SearchOption.AllDirectories).Any()); i++)
+            Pump();
+        return Directory.Exists(outbox) ? Directory.GetFiles(outbox, pattern, SearchOption.AllDirectories) : new string[0];
+    }
+
+    /// <summary>
+    /// Names the fax program stand-in in the registry, where the viewer looks for it.
+    /// </summary>
+    public static void UseFaxProgram()
+    {
+        QuaneRo.RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\VB and VBA Program Settings\\dbclient\\general", "fax_executable_path",
+            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ViewerHarness).Assembly.Location), "../../../stubs/bin/dbfax")));
+    }
+
     public T Field<T>(string name)
     {
         return (T)typeof(uctlViewer).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Viewer);
