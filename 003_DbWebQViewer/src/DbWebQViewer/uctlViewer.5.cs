@@ -15,9 +15,9 @@ namespace DbWebQViewer
     using DbImageViewer;
     using DbWebQCommon;
     using V1DocumentList;
-using Link = DbWebQCommon.Link;
-using DListBase = V1DocumentList.DListBase;
-using Page = V1DocumentList.Page;
+    using Link = DbWebQCommon.Link;
+    using DListBase = V1DocumentList.DListBase;
+    using Page = V1DocumentList.Page;
 
     public partial class uctlViewer : UserControl
     {
