@@ -15,6 +15,16 @@ static void slashes(char *path)
         if (*path == '\\') *path = '/';
 }
 
+/* Creates a folder and its missing parents, as mkdir -p does. */
+static void make_folders(const char *path)
+{
+    char folder[4096], *p;
+    snprintf(folder, sizeof folder, "%s", path);
+    for (p = folder + 1; *p; p++)
+        if (*p == '/') { *p = 0; mkdir(folder, 0755); *p = '/'; }
+    mkdir(folder, 0755);
+}
+
 static int copy_file(const char *from, const char *to)
 {
     char buffer[8192];
@@ -35,8 +45,7 @@ int MailSend(const char *name, const char *address, const char *subject, const c
     FILE *text;
     int copied = 0;
 
-    snprintf(path, sizeof path, "mkdir -p '%s'", outbox);
-    if (system(path) != 0) return 2;
+    make_folders(outbox);
     snprintf(folder, sizeof folder, "%s/%ld-%d", outbox, (long)time(NULL), ++sequence);
     if (mkdir(folder, 0755) != 0) return 2;
     snprintf(path, sizeof path, "%s/message.txt", folder);
