@@ -144,6 +144,10 @@ public class ArchiveTests : IDisposable
         Assert.True(lookup.ExexcuteQueryTransaction());
         Assert.Equal("S1002", lookup.FindTag("ACCOUNT").Value);
         Assert.Equal(DateTime.Today.ToString("dd/MM/yyyy"), lookup.FindTag("ARCH_DATE").Value);
+        // A row that is not stored is a lookup with status 0 and the server's message.
+        lookup.SetTag("INVOICE", "99999");
+        Assert.True(lookup.ExexcuteQueryTransaction(), lookup.StatusMessage);
+        Assert.Equal(new object[] { 0, "No matching document" }, new object[] { lookup.Status, lookup.StatusMessage });
     }
 
     [Fact]
@@ -172,8 +176,28 @@ public class ArchiveTests : IDisposable
         container.Purge();
         Assert.DoesNotContain(files, File.Exists);
         // Another port is another server: the query connects again.
-        query.GetBLOBContainer("localhost", 4001, m_sid, 1);
+        Assert.Equal(2, query.GetBLOBContainer("localhost", 4001, m_sid, 1).SidesCount);
         Assert.Equal(4001, query.Port);
+    }
+
+    [Fact]
+    public void JpegAndMimeDocumentsComeBackAsDeposited()
+    {
+        using (var bitmap = new Bitmap(40, 30)) bitmap.Save(m_store + "/samples/photo.jpg", System.Drawing.Imaging.ImageFormat.Jpeg);
+        File.WriteAllText(m_store + "/samples/note.rtf", @"{\rtf1 note}");
+        DocumentType invoices = m_archive.SelectDocumentType("INVOICES");
+        var query = new DbQuery();
+        int blob = 1;
+        foreach (string name in new[] { "photo.jpg", "note.rtf" })
+        {
+            Assert.Equal(0, m_archive.CreateDepositSet(m_samples + "invoice2.tag", invoices, new List<string> { m_samples + name }).Deposit("test", false));
+            BlobContainer container = query.GetBLOBContainer("localhost", 4000, m_sid, blob++);
+            Assert.NotNull(container);
+            bool back = false;
+            string file = container.GetBlobPage(container.Type, container.FileExtension, 1, ref back).FrontFileName;
+            Assert.Equal(File.ReadAllBytes(m_store + "/samples/" + name), File.ReadAllBytes(file));
+            Assert.Equal(name == "photo.jpg" ? ".jpg application/jpg" : ".RTF application/rtf", container.FileExtension + " " + container.Mime);
+        }
     }
 
     [Fact]

@@ -113,7 +113,7 @@ namespace DbArchiveLib
         }
         /// <summary>
         /// Releases any previous container's files first, reuses the connection when it still
-        /// applies, and switches to the given logon token if it differs.
+        /// applies, and sets the given logon token on a new connection or when it differs.
         /// </summary>
         public BlobContainer GetBLOBContainer(string servername, int port, int sid, int blob)
         {
@@ -135,7 +135,7 @@ namespace DbArchiveLib
                     return null;
                 }
             }
-            if (SID != sid)
+            if (nret != 0 || SID != sid)
             {
                 nret = RemoteSetLogonToken(Connection, sid);
                 if (nret <= 0)
@@ -157,8 +157,8 @@ namespace DbArchiveLib
             return m_blobcontainer;
         }
         /// <summary>
-        /// Same as the token overload, but logs on only when no session exists yet, and marks the
-        /// session for automatic log-off.
+        /// Same as the token overload, but logs on only when no session exists yet (a new connection
+        /// gets the existing session's token), and marks the session for automatic log-off.
         /// </summary>
         public BlobContainer GetBLOBContainer(string servername, int port, string username, string password, int blob)
         {
@@ -192,6 +192,11 @@ namespace DbArchiveLib
                     LastErrorMessage = "DbArchive logon authentication failed. " + LastLogonErr;
                     return null;
                 }
+            }
+            else if (nret != 0 && RemoteSetLogonToken(Connection, SID) <= 0)
+            {
+                LastErrorMessage = "Unable to set DbArchive logon token.";
+                return null;
             }
             m_autologoff = true;
 

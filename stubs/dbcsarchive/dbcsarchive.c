@@ -2,7 +2,8 @@
  * here. It works on a store folder named by DBCSARCHIVE_STORE:
  *   users.txt          user:password lines
  *   version.txt        the server version number
- *   blobtypes.txt      .EXT:type lines, the registered BLOB types
+ *   blobtypes.txt      .EXT:type lines, the registered BLOB types; types of 1000 and over
+ *                      (MIME types) add :MIME name
  *   types/<NAME>.def   a document type: DISPLAY:name, FLAGS:n, then per field
  *                      FIELD:name|display name|comment|type|maximum length|flags and per link
  *                      LINK:description|destination type|source field|destination field
@@ -19,6 +20,7 @@
 #include <string.h>
 #include <strings.h>
 #include <sys/stat.h>
+#include <jpeglib.h>
 #include "../tifmulti/tiffpage.h"
 
 #define MAXCONN 64
@@ -520,7 +522,7 @@ int DbCSServerValidate(int conn, const char *resultfile, const char *tagblock, i
 }
 
 /* Rows of the type whose tags hold every value given in the block: their field values, one
- * FIELD:value line each, then a form feed and the VALID status. */
+ * FIELD:value line each, then a form feed and the VALID status on a line of its own. */
 int DbCSLookup(int conn, const char *resultfile, const char *tagblock, int cmd)
 {
     char type[128], rowtype[128], path[4096], *result, *text;
@@ -534,7 +536,7 @@ int DbCSLookup(int conn, const char *resultfile, const char *tagblock, int cmd)
 
     if (!loggedon(conn)) return -1;
     ngiven = parsetags(tagblock, type, sizeof type, given, MAXFIELDS);
-    if (!(t = typebyname(type))) return writeresult(resultfile, "\fVALID:0:Unknown document type\n");
+    if (!(t = typebyname(type))) return writeresult(resultfile, "\f\nVALID:0:Unknown document type\n");
     result = calloc(size, 1);
     storepath(path, sizeof path, "blobs");
     if ((dir = opendir(path))) {
@@ -560,7 +562,7 @@ int DbCSLookup(int conn, const char *resultfile, const char *tagblock, int cmd)
         closedir(dir);
     }
     if (used + 64 < size)
-        sprintf(result + used, matches ? "\fVALID:1\n" : "\fVALID:0:No matching document\n");
+        sprintf(result + used, matches ? "\f\nVALID:1\n" : "\f\nVALID:0:No matching document\n");
     i = writeresult(resultfile, result);
     free(result);
     return i;
@@ -722,6 +724,7 @@ int DbCSConvertBLOB(int conn, int blob, int format, int rotation)
     storepath(path, sizeof path, "blobs/%d.dat", blob);
     if (filesize(path) < 0) return -1;
     TIFFSetWarningHandler(NULL);
+    TIFFSetErrorHandler(NULL);
     if (!(tif = TIFFOpen(path, "r"))) return 1;
     pages = TIFFNumberOfDirectories(tif);
     TIFFClose(tif);
@@ -739,17 +742,59 @@ int DbCSGetContainerEntry(int conn, int blob, const char *localname, int pgno)
     return (int)copyfile(from, to);
 }
 
+/* Writes a JPEG file as a one-page RGB TIFF through libjpeg and libtiff; returns 1 on success. */
+static int jpegtotiff(FILE *in, const char *to)
+{
+    struct jpeg_decompress_struct cinfo;
+    struct jpeg_error_mgr jerr;
+    JSAMPROW row;
+    TIFF *out;
+    int ok = 1;
+    cinfo.err = jpeg_std_error(&jerr);
+    jpeg_create_decompress(&cinfo);
+    jpeg_stdio_src(&cinfo, in);
+    jpeg_read_header(&cinfo, TRUE);
+    cinfo.out_color_space = JCS_RGB;
+    jpeg_start_decompress(&cinfo);
+    if (!(out = TIFFOpen(to, "w"))) { jpeg_destroy_decompress(&cinfo); return 0; }
+    TIFFSetField(out, TIFFTAG_IMAGEWIDTH, cinfo.output_width);
+    TIFFSetField(out, TIFFTAG_IMAGELENGTH, cinfo.output_height);
+    TIFFSetField(out, TIFFTAG_BITSPERSAMPLE, 8);
+    TIFFSetField(out, TIFFTAG_SAMPLESPERPIXEL, 3);
+    TIFFSetField(out, TIFFTAG_PHOTOMETRIC, PHOTOMETRIC_RGB);
+    TIFFSetField(out, TIFFTAG_PLANARCONFIG, PLANARCONFIG_CONTIG);
+    TIFFSetField(out, TIFFTAG_ROWSPERSTRIP, TIFFDefaultStripSize(out, 0));
+    row = malloc(cinfo.output_width * 3);
+    while (cinfo.output_scanline < cinfo.output_height) {
+        jpeg_read_scanlines(&cinfo, &row, 1);
+        if (TIFFWriteScanline(out, row, cinfo.output_scanline - 1, 0) < 0) ok = 0;
+    }
+    free(row);
+    jpeg_finish_decompress(&cinfo);
+    jpeg_destroy_decompress(&cinfo);
+    TIFFClose(out);
+    return ok;
+}
+
+/* A stored JPEG comes back as itself where JPEG (format 1) is asked for, else as a TIFF page. */
 int DbCSGetConvertedBLOBPage(int conn, int blob, const char *localname, int pos, int format)
 {
     char from[4096], to[4096];
+    unsigned char magic[2] = { 0 };
     TIFF *in, *out;
-    int ok;
-    (void)format;
+    FILE *f;
+    int ok, isjpeg;
     if (!loggedon(conn)) return -1;
     if (isfolder(blob)) listside(blob, pos, from, sizeof from);
     else storepath(from, sizeof from, "blobs/%d.dat", blob);
     copystr(to, sizeof to, localname);
     slashes(to);
+    if (from[0] && (f = fopen(from, "rb"))) {
+        isjpeg = fread(magic, 1, 2, f) == 2 && magic[0] == 0xFF && magic[1] == 0xD8;
+        ok = isjpeg && format != 1 && (rewind(f), jpegtotiff(f, to));
+        fclose(f);
+        if (isjpeg) return format == 1 ? (int)copyfile(from, to) : ok ? (int)filesize(to) : -1;
+    }
     TIFFSetWarningHandler(NULL);
     if (!from[0] || !(in = TIFFOpen(from, "r"))) return -1;
     ok = TIFFSetDirectory(in, isfolder(blob) ? 0 : pos - 1) && (out = TIFFOpen(to, "w")) != NULL;
@@ -766,4 +811,48 @@ int DbCSGetBLOB(int conn, int blob, const char *localname)
     copystr(to, sizeof to, localname);
     slashes(to);
     return (int)copyfile(from, to);
+}
+
+/* ---------------------------------------------------------------- MIME types */
+
+typedef struct { int type; char extn[16], name[256]; } mime_t;
+static mime_t mimes[MAXTYPES];
+static int nmimes;
+
+/* Loads the MIME types (1000 and over) of blobtypes.txt; returns their count. */
+int DbCSGetBLOBMimeArray(int conn, char *err)
+{
+    char path[4096], line[512], *parts[3];
+    FILE *f;
+    (void)err;
+    if (!loggedon(conn)) return -1;
+    nmimes = 0;
+    storepath(path, sizeof path, "blobtypes.txt");
+    if (!(f = fopen(path, "r"))) return -1;
+    while (fgets(line, sizeof line, f) && nmimes < MAXTYPES) {
+        chomp(line);
+        if (split(line, ':', parts, 3) < 3 || atoi(parts[1]) < 1000) continue;
+        mimes[nmimes].type = atoi(parts[1]);
+        copystr(mimes[nmimes].extn, sizeof mimes[nmimes].extn, parts[0]);
+        copystr(mimes[nmimes].name, sizeof mimes[nmimes].name, parts[2]);
+        nmimes++;
+    }
+    fclose(f);
+    return nmimes;
+}
+
+/* The loaded entry of a type: its extension into extn (16 characters), its index returned. */
+int GetExtnFromBLOBType(int type, char *extn)
+{
+    int i;
+    for (i = 0; i < nmimes; i++)
+        if (mimes[i].type == type) { copystr(extn, 16, mimes[i].extn); return i; }
+    return -1;
+}
+
+int GetBMSName(int index, char *name)
+{
+    if (index < 0 || index >= nmimes) return 0;
+    copystr(name, 1024, mimes[index].name);
+    return (int)strlen(name);
 }
