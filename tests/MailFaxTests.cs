@@ -45,19 +45,26 @@ public class MailFaxTests
     }
 
     [Fact]
-    public void ServerMailSendsTheLookedUpAddress()
+    public void ServerMailOffersTheLookedUpAddressAndSendsTheTypedOne()
     {
         using (var h = new ViewerHarness())
         {
             h.Setting("EmailType", "SERVER");
             h.Open("1001", "2", "3");
-            string to = null;
-            h.Answer = form => { if (form.Name == "frmEmail") to = form.Controls.Find("txtTo", true)[0].Text; return ViewerHarness.Fill("frmEmail", "cmdOK")(form); };
+            string to = null, subject = null;
+            h.Answer = form =>
+            {
+                if (form.Name != "frmEmail") return false;
+                to = form.Controls.Find("txtTo", true)[0].Text;
+                subject = form.Controls.Find("txtSubject", true)[0].Text;
+                return ViewerHarness.Fill("frmEmail", "cmdOK", "txtTo=vd+84@example.org", "txtSubject=Invoice #8404 & notes")(form);
+            };
             h.Click("tbbtnMail");
-            Assert.Equal("alice@example.com", to);
-            string mail = Assert.Single(h.Outbox("SVRMAIL"));
-            Assert.Contains("MAILADDR=alice@example.com", mail);
-            Assert.Contains("MAILSUB=Invoice 5001 for account A100", mail);
+            Assert.Equal(new[] { "alice@example.com", "Invoice 5001 for account A100" }, new[] { to, subject });
+            string[] mail = Assert.Single(h.Outbox("SVRMAIL")).Split('\n');
+            Assert.Contains("MAILADDR=vd+84@example.org", mail);
+            Assert.Contains("MAILSUB=Invoice #8404 & notes", mail);
+            Assert.True(h.Viewer.FindForm().Enabled);
         }
     }
 
@@ -113,12 +120,14 @@ public class MailFaxTests
         {
             h.Setting("FaxType", "SERVER");
             h.Open("1001", "2", "3");
-            h.Answer = ViewerHarness.Fill("frmFax", "cmdOK", "txtNumber=01632 960001", "txtCompany=Other Co");
+            h.Answer = ViewerHarness.Fill("frmFax", "cmdOK", "txtNumber=+44 161 555 8404", "txtCompany=Other Co", "txtSubject=Invoice #8404 & notes");
             h.Click("tbbtnFax");
-            string fax = Assert.Single(h.Outbox("SVRFAX"));
+            string[] fax = Assert.Single(h.Outbox("SVRFAX")).Split('\n');
             Assert.Contains("FAXNAME=Alice Smith", fax);
-            Assert.Contains("FAXNO=01632 960001", fax);
+            Assert.Contains("FAXNO=+44 161 555 8404", fax);
             Assert.Contains("FAXCO=Other Co", fax);
+            Assert.Contains("FAXSUB=Invoice #8404 & notes", fax);
+            Assert.True(h.Viewer.FindForm().Enabled);
         }
     }
 }

@@ -61,9 +61,10 @@ public class PrintTests
             h.Answer = ViewerHarness.Fill("frmPrint", "cmdCancel");
             h.Click("tbbtnPrint");
             Assert.Empty(h.Outbox("SVRPRINT"));
-            h.Answer = ViewerHarness.Fill("frmPrint", "cmdOK", "txtPrinter=Office");
+            h.Answer = ViewerHarness.Fill("frmPrint", "cmdOK", "txtPrinter=\\\\srv\\Floor #2");
             h.Click("tbbtnPrint");
-            Assert.Contains("PRNSVR=Office", Assert.Single(h.Outbox("SVRPRINT")));
+            Assert.Contains("PRNSVR=\\\\srv\\Floor #2", Assert.Single(h.Outbox("SVRPRINT")).Split('\n'));
+            Assert.True(h.Viewer.FindForm().Enabled);
         }
     }
 
@@ -77,8 +78,8 @@ public class PrintTests
             {
                 h.Answer = ViewerHarness.Fill("frmOptions", "btnOK", "chkAnnotPrint=true");
                 h.Click("tbbtnOptions");
-                h.Open("1001", "2", "3");
                 Assert.True(h.Field<bool>("m_gbPrintAnnotations"));
+                Assert.True(h.Viewer.FindForm().Enabled);
             }
             finally
             {

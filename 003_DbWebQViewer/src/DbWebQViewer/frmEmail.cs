@@ -67,8 +67,9 @@ namespace DbWebQViewer
             {
                 SaveSettings();
                 m_okclicked = true;
-                // Hidden rather than closed, so the caller can still read the properties.
-                this.Hide();
+                // Ending the dialog through its result keeps the form, so the caller can still read
+                // the properties, and enables the owner again.
+                this.DialogResult = System.Windows.Forms.DialogResult.OK;
             }
         }
 

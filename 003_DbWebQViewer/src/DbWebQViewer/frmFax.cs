@@ -49,8 +49,9 @@ namespace DbWebQViewer
             m_subject = txtSubject.Text;
             m_message = txtMessage.Text;
             m_okclicked = true;
-            // Hidden rather than closed, so the caller can still read the properties.
-            this.Hide();
+            // Ending the dialog through its result keeps the form, so the caller can still read
+            // the properties, and enables the owner again.
+            this.DialogResult = System.Windows.Forms.DialogResult.OK;
         }
 
         private void cmdCancel_Click(object sender, System.EventArgs e)

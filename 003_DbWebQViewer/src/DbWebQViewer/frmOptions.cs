@@ -146,9 +146,9 @@ namespace DbWebQViewer
         {
             AnnotationsPrint = chkAnnotPrint.Checked;
             OKClicked = true;
-            // Hide instead of Close keeps the form and its fields alive, so the caller can read
-            // them after the dialog returns.
-            Hide();
+            // Ending the dialog through its result keeps the form and its fields alive, so the
+            // caller can read them after the dialog returns, and enables the owner again.
+            DialogResult = DialogResult.OK;
         }
     }
 }

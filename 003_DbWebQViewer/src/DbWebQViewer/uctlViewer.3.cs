@@ -1347,8 +1347,7 @@ namespace DbWebQViewer
       printURL += "&" + m_sidname + "=" + this.m_sidvalue;
       printURL += "&" + m_blobname + "=" + m_blobvalue;
       printURL += "&" + strtags;
-      // The chosen printer name is appended to the URL as it stands, without URL encoding.
-      printURL += "&PRNSVR" + "=" + strprinter;
+      printURL += "&PRNSVR" + "=" + URLEncodeData(strprinter);
 
       LogMessage(printURL);
 

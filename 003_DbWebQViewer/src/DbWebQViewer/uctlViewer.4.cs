@@ -398,10 +398,8 @@ namespace DbWebQViewer
             if (!string.IsNullOrEmpty(disptolist))
             {
                 // Put the send parameters in the URL string
-                url = url + "&" + "MAILADDR" +  "=" + disptolist;
-                url = url + "&" + "MAILSUB" + "=" + dispsubject;
-                // Only the message body is URL-encoded. The address and subject are appended as
-                // entered.
+                url = url + "&" + "MAILADDR" +  "=" + URLEncodeData(disptolist);
+                url = url + "&" + "MAILSUB" + "=" + URLEncodeData(dispsubject);
                 url = url + "&" + "MAILMSG"  + "=" + URLEncodeData(dispmessage);
 
                 LogMessage(url);

@@ -416,12 +416,10 @@ namespace DbWebQViewer
             {
                 return;
             }
-            // Only the fax message is URL-encoded. Name, number, company and subject go into the
-            // query string as typed.
-            url = url + "&FAXNAME=" + name;
-            url = url + "&FAXNO=" + number;
-            url = url + "&FAXCO=" + company;
-            url = url + "&FAXSUB=" + subject;
+            url = url + "&FAXNAME=" + this.URLEncodeData(name);
+            url = url + "&FAXNO=" + this.URLEncodeData(number);
+            url = url + "&FAXCO=" + this.URLEncodeData(company);
+            url = url + "&FAXSUB=" + this.URLEncodeData(subject);
             url = url + "&FAXMSG=" + this.URLEncodeData(message);
             this.LogMessage(this.MaskSessionId(url));
             // Only a null reply counts as a transport failure here, unlike the other requests,
