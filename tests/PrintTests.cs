@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
@@ -39,15 +41,29 @@ public class PrintTests
     }
 
     [Fact]
-    public void TextJobPrintsTheLinesOfTheText()
+    public void TextAndAnnotationPagesPrintEveryLineWithinThePrintersPage()
     {
         using (var h = new ViewerHarness())
         {
+            string words = string.Join(" ", Enumerable.Repeat("word", 40));
+            File.WriteAllLines(Path.Combine(h.Data, "blobs/2003.txt"), Enumerable.Range(1, 121).Select(i => "LINE" + i + (i == 60 ? " " + words + " END" : "")));
             var handler = new DbPrintHandler();
-            handler.AddURLRef(h.Host + "/dbwebq?DbQCMD=GETBLOBCACHE&BLOB=1003&PAGEIDX=1", (int)DbPrintType.TEXT);
-            Assert.Single(Render(handler));
-            var lines = (System.Collections.ArrayList)typeof(DbPrintHandler).GetField("m_readlines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(handler);
-            Assert.Equal(File.ReadAllLines(Path.Combine(h.Data, "blobs/1003.txt")).Select(l => l.TrimEnd()), lines.Cast<string>().Select(l => l.TrimEnd()));
+            handler.AddURLRef(h.Host + "/dbwebq?DbQCMD=GETBLOBCACHE&BLOB=2003&PAGEIDX=1", (int)DbPrintType.TEXT);
+            handler.AddStringPrintDirect("Index:1, Type:Note, Text:" + words + ", User name:tester, Page no:2");
+            // The printer's own graphics, written to a file; what lies off the page is not in its text.
+            string file = Path.GetTempFileName();
+            handler.PrinterSettings.PrintToFile = true;
+            handler.PrinterSettings.PrintFileName = file;
+            handler.PrintController = new StandardPrintController();
+            handler.Print();
+            Process.Start("ps2pdf", file + " " + file + ".pdf").WaitForExit();
+            var text = Process.Start(new ProcessStartInfo("pdftotext", "-layout " + file + ".pdf -") { UseShellExecute = false, RedirectStandardOutput = true });
+            string[] printed = text.StandardOutput.ReadToEnd().Split(new[] { ' ', '\n', '\f' }, StringSplitOptions.RemoveEmptyEntries);
+            File.Delete(file);
+            File.Delete(file + ".pdf");
+            Assert.Equal(Enumerable.Range(1, 121).Select(i => "LINE" + i), printed.Where(w => w.StartsWith("LINE")));
+            Assert.Equal(80, printed.Count(w => w.Contains("word")));
+            Assert.Equal(new[] { "END", "name:tester,", "no:2" }, printed.Where(w => w == "END" || w.Contains(":t") || w == "no:2"));
         }
     }
 

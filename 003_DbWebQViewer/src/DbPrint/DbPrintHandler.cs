@@ -365,6 +365,16 @@ namespace DbPrint
                 Math.Max(corners[0].X, corners[1].X), Math.Max(corners[0].Y, corners[1].Y));
         }
         //C#
+        private static Rectangle TextBounds(PrintPageEventArgs e)
+        {
+            // The margins in the units text is drawn in. Mono's printer graphics (they report no
+            // visible clip) draw text in points rather than in the hundredths of an inch of
+            // MarginBounds, so there the margins are converted.
+            Rectangle m = e.MarginBounds;
+            if (!e.Graphics.VisibleClipBounds.IsEmpty) return m;
+            return new Rectangle(m.X * 72 / 100, m.Y * 72 / 100, m.Width * 72 / 100, m.Height * 72 / 100);
+        }
+        //C#
         private bool CreateImageFromRef(string strref, int nlocation, ref Image image, ref FrameDimension framedimensions, ref int pagescount)
         {
             // Fills image, framedimensions and pagescount. On failure it shows and logs the
@@ -528,10 +538,10 @@ namespace DbPrint
 
             Rectangle rectmargins;
             rectmargins = new Rectangle();
-            rectmargins.X = e.MarginBounds.Left;
-            rectmargins.Y = e.MarginBounds.Top;
-            rectmargins.Height = e.MarginBounds.Height;
-            rectmargins.Width = e.MarginBounds.Width;
+            rectmargins.X = TextBounds(e).Left;
+            rectmargins.Y = TextBounds(e).Top;
+            rectmargins.Height = TextBounds(e).Height;
+            rectmargins.Width = TextBounds(e).Width;
 
             m_readlines.Clear();
 
@@ -629,10 +639,10 @@ namespace DbPrint
                     // m_readlines.
                     Rectangle rectmargins;
                     rectmargins = new Rectangle();
-                    rectmargins.X = e.MarginBounds.Left;
-                    rectmargins.Y = e.MarginBounds.Top;
-                    rectmargins.Height = e.MarginBounds.Height;
-                    rectmargins.Width = e.MarginBounds.Width;
+                    rectmargins.X = TextBounds(e).Left;
+                    rectmargins.Y = TextBounds(e).Top;
+                    rectmargins.Height = TextBounds(e).Height;
+                    rectmargins.Width = TextBounds(e).Width;
 
                     int linelength = MaxChars(objfont, e, rectmargins);
 
@@ -651,10 +661,10 @@ namespace DbPrint
                     }
                 }
 
-                float leftMargin = e.MarginBounds.Left;
-                float topMargin = e.MarginBounds.Top;
-                float printHeight = e.MarginBounds.Height;
-                float printWidth = e.MarginBounds.Width;
+                float leftMargin = TextBounds(e).Left;
+                float topMargin = TextBounds(e).Top;
+                float printHeight = TextBounds(e).Height;
+                float printWidth = TextBounds(e).Width;
 
                 linesPerPage = printHeight / objfont.GetHeight(e.Graphics);
 
@@ -743,10 +753,10 @@ namespace DbPrint
                     TryCloseStreamReader(ref m_webresp, ref m_streamreader, ref m_stream);
                 }
 
-                float leftMargin = e.MarginBounds.Left;
-                float topMargin = e.MarginBounds.Top;
-                float printHeight = e.MarginBounds.Height;
-                float printWidth = e.MarginBounds.Width;
+                float leftMargin = TextBounds(e).Left;
+                float topMargin = TextBounds(e).Top;
+                float printHeight = TextBounds(e).Height;
+                float printWidth = TextBounds(e).Width;
 
                 linesPerPage = printHeight / objfont.GetHeight(e.Graphics);
 
