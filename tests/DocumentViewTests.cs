@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -19,7 +20,7 @@ public class DocumentViewTests
     }
 
     [Fact]
-    public void FindNextSelectsEachMatchInTurn()
+    public void FindNextSelectsEachMatchInTurnAndAnEmptyTextIsNotFound()
     {
         using (var h = new ViewerHarness())
         {
@@ -35,12 +36,15 @@ public class DocumentViewTests
                 starts.Add(text.SelectionStart);
                 next.PerformClick();
                 starts.Add(text.SelectionStart);
-                form.Close();
+                form.Controls.Find("txtFind", true)[0].Text = "";
+                // Clicked once this answer returns, so that its message is answered in turn.
+                form.BeginInvoke((Action)next.PerformClick);
                 return true;
             };
             h.Click("tbbtnFindText");
             int first = text.Text.IndexOf("Invoice");
             Assert.Equal(new[] { first, text.Text.IndexOf("Invoice", first + 1) }, starts);
+            Assert.Contains(h.Messages, m => m.Contains("The search text was not found."));
         }
     }
 
@@ -51,6 +55,7 @@ public class DocumentViewTests
         {
             h.Open("1004", "9", "1");
             Assert.NotNull(h.Field<WebBrowser>("wbBlobDisplay1"));
+            Assert.False(h.Field<ToolStripButton>("tbbtnFindText").Visible);
             Assert.Null(h.Field<DbImageViewer.uctlImageViewer>("dbBlobDisplay1"));
         }
     }

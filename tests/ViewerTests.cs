@@ -1,3 +1,8 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using DbImageViewer;
 using Xunit;
 
@@ -45,7 +50,53 @@ public class ViewerTests
             Assert.Equal(400, h.Field<uctlImageViewer>("dbBlobDisplay1").ImageWidth);
             h.Click("tbbtnNext");
             Assert.Equal(uctlImageViewer.RotationEnums.ROTATE_RIGHT, h.Field<uctlImageViewer>("dbBlobDisplay1").Rotation);
+            // Duplex shows the front and the back side by side again after a sheet with no back.
+            h.Click("tbbtnFirst");
+            h.Click("tbbtnViewDuplex");
+            h.Click("tbbtnNext");
+            h.Click("tbbtnPrevious");
+            int half = h.Field<SplitContainer>("splitContainer1").Panel1.Width / 2;
+            Assert.Equal(new[] { half, half }, new[] { "dbBlobDisplay1", "dbBlobDisplay2" }.Select(name => WindowWidth(h.Field<uctlImageViewer>(name))));
         }
+    }
+
+    // The width of the control's window as mono's X11 driver holds it, not the managed bounds.
+    static int WindowWidth(Control control)
+    {
+        Type hwnd = typeof(Control).Assembly.GetType("System.Windows.Forms.Hwnd");
+        return (int)hwnd.GetProperty("Width").GetValue(hwnd.GetMethod("ObjectFromHandle").Invoke(null, new object[] { control.Handle }), null);
+    }
+
+    [Fact]
+    public void ZoomAndRotateButtonsChangeTheScaleAndTurnTheImage()
+    {
+        using (var h = new ViewerHarness())
+        {
+            h.Open("1001", "2", "3");
+            var display = h.Field<uctlImageViewer>("dbBlobDisplay1");
+            Func<float> scale = () => (float)typeof(uctlImageViewer).GetField("m_fscale", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(display);
+            Size client = ((Control)typeof(uctlImageViewer).GetField("picViewer1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(display)).ClientSize;
+            float fit = Math.Min(client.Width / 425f, client.Height / 550f);
+            Assert.Equal(fit, scale(), 3);
+            var steps = new[] { "tbbtnZoomIn", "tbbtnZoomOut", "tbbtnZoom100", "tbbtnFitWidth", "tbbtnFitPage" };
+            Assert.Equal(new[] { fit * 1.25f, fit, 1, client.Width / 425f, fit }, steps.Select(button => { h.Click(button); return scale(); }), new Close());
+            h.Click("tbbtnRotateRight");
+            Assert.Equal(uctlImageViewer.RotationEnums.ROTATE_RIGHT, display.Rotation);
+            Assert.Equal(Math.Min(client.Width / 550f, client.Height / 425f), scale(), 3);
+            h.Click("tbbtnRotateLeft");
+            Assert.Equal(fit, scale(), 3);
+            // A region dragged in zoom mode fills the view.
+            foreach (string handler in new[] { "MouseDown", "MouseMove", "MouseUp" })
+                typeof(uctlImageViewer).GetMethod("picViewer1_" + handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(display,
+                    new object[] { display, new MouseEventArgs(MouseButtons.Left, 1, handler == "MouseDown" ? 10 : 10 + client.Height / 4, handler == "MouseDown" ? 10 : 10 + client.Height / 4, 0) });
+            Assert.InRange(scale(), fit * 3.8f, fit * 4.2f);
+        }
+    }
+
+    class Close : System.Collections.Generic.IEqualityComparer<float>
+    {
+        public bool Equals(float a, float b) { return Math.Abs(a - b) < 0.01; }
+        public int GetHashCode(float a) { return 0; }
     }
 
     [Fact]

@@ -566,7 +566,8 @@ namespace DbWebQViewer
 				isFound = false;
 				m_findtext = findText;
 
-				if (findText.Length > rtxtBlobDisplay.Text.Length)
+				// An empty text ends the search as text that is not found does.
+				if (findText.Length == 0 || findText.Length > rtxtBlobDisplay.Text.Length)
 					return;
 
 				RichTextBoxFinds searchOptions = RichTextBoxFinds.None;

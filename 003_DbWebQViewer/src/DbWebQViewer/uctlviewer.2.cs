@@ -793,6 +793,9 @@ namespace DbWebQViewer
             if ((tbbtnViewDuplex.Checked) && (BackIsPresent(m_pagepos)))
             {
                 dbBlobDisplay1.Dock = System.Windows.Forms.DockStyle.None;
+                // Undocking gives back the earlier half-width bounds, which mono does not pass on
+                // to the window. They are cleared first so that the half set next reaches it.
+                dbBlobDisplay1.Bounds = System.Drawing.Rectangle.Empty;
                 SizeDbViewer1();
             }
             else
@@ -881,7 +884,8 @@ namespace DbWebQViewer
                     return false;
 
                 // Web and text views have no pages, zoom or rotation, so those buttons are hidden.
-                // Image views instead hide the find-text button.
+                // Find Text is for the text view only: web and image views hide it.
+                tbbtnFindText.Visible = (viewer != 1);
                 tbbtnFirst.Visible = false;
                 tbbtnFitPage.Visible = false;
                 tbbtnFitWidth.Visible = false;
