@@ -178,6 +178,9 @@ public class ArchiveTests : IDisposable
         // Another port is another server: the query connects again.
         Assert.Equal(2, query.GetBLOBContainer("localhost", 4001, m_sid, 1).SidesCount);
         Assert.Equal(4001, query.Port);
+        var logon = new DbQuery();
+        logon.GetBLOBContainer("localhost", 4000, "admin", "secret", 1);
+        Assert.Equal(2, logon.GetBLOBContainer("localhost", 4001, "admin", "secret", 1).SidesCount);
     }
 
     [Fact]
