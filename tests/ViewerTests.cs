@@ -79,7 +79,12 @@ public class ViewerTests
             float fit = Math.Min(client.Width / 425f, client.Height / 550f);
             Assert.Equal(fit, scale(), 3);
             var steps = new[] { "tbbtnZoomIn", "tbbtnZoomOut", "tbbtnZoom100", "tbbtnFitWidth", "tbbtnFitPage" };
-            Assert.Equal(new[] { fit * 1.25f, fit, 1, client.Width / 425f, fit }, steps.Select(button => { h.Click(button); return scale(); }), new Close());
+            float[] expected = { fit * 1.25f, fit, 1, client.Width / 425f, fit };
+            for (int i = 0; i < steps.Length; i++)
+            {
+                h.Click(steps[i]);
+                Assert.Equal(expected[i], scale(), 2);
+            }
             h.Click("tbbtnRotateRight");
             Assert.Equal(uctlImageViewer.RotationEnums.ROTATE_RIGHT, display.Rotation);
             Assert.Equal(Math.Min(client.Width / 550f, client.Height / 425f), scale(), 3);
@@ -91,12 +96,6 @@ public class ViewerTests
                     new object[] { display, new MouseEventArgs(MouseButtons.Left, 1, handler == "MouseDown" ? 10 : 10 + client.Height / 4, handler == "MouseDown" ? 10 : 10 + client.Height / 4, 0) });
             Assert.InRange(scale(), fit * 3.8f, fit * 4.2f);
         }
-    }
-
-    class Close : System.Collections.Generic.IEqualityComparer<float>
-    {
-        public bool Equals(float a, float b) { return Math.Abs(a - b) < 0.01; }
-        public int GetHashCode(float a) { return 0; }
     }
 
     [Fact]

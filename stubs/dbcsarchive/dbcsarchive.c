@@ -791,9 +791,11 @@ int DbCSGetConvertedBLOBPage(int conn, int blob, const char *localname, int pos,
     slashes(to);
     if (from[0] && (f = fopen(from, "rb"))) {
         isjpeg = fread(magic, 1, 2, f) == 2 && magic[0] == 0xFF && magic[1] == 0xD8;
-        ok = isjpeg && format != 1 && (rewind(f), jpegtotiff(f, to));
+        rewind(f);
+        ok = (isjpeg && format != 1) ? jpegtotiff(f, to) : 1;
         fclose(f);
-        if (isjpeg) return format == 1 ? (int)copyfile(from, to) : ok ? (int)filesize(to) : -1;
+        if (isjpeg && format == 1) return (int)copyfile(from, to);
+        if (isjpeg) return ok ? (int)filesize(to) : -1;
     }
     TIFFSetWarningHandler(NULL);
     if (!from[0] || !(in = TIFFOpen(from, "r"))) return -1;
