@@ -104,6 +104,18 @@ public class ArchiveTests : IDisposable
         Assert.True(m_archive.DepositDirect(m_samples + "list\\list.dl", m_samples + "list.tag", 255, "test", 0, false, ref err), err);
         foreach (string page in new[] { "list.dl", "page1.tif", "page1b.tif", "page2.tif" })
             Assert.Equal(File.ReadAllBytes(m_store + "/samples/list/" + page), File.ReadAllBytes(Stored("1/" + page)));
+        // A list named without a folder finds its pages beside it.
+        string cwd = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = m_store + "/samples/list";
+        try
+        {
+            Assert.True(m_archive.DepositDirect("list.dl", m_samples + "list.tag", 255, "test", 0, false, ref err), err);
+        }
+        finally
+        {
+            Environment.CurrentDirectory = cwd;
+        }
+        Assert.Equal(File.ReadAllBytes(m_store + "/samples/list/page2.tif"), File.ReadAllBytes(Stored("2/page2.tif")));
     }
 
     [Fact]
@@ -178,6 +190,19 @@ public class ArchiveTests : IDisposable
         // Another port is another server: the query connects again.
         Assert.Equal(2, query.GetBLOBContainer("localhost", 4001, m_sid, 1).SidesCount);
         Assert.Equal(4001, query.Port);
+        // Purging blob 1 leaves the cached files of blob 12.
+        string other = Path.Combine(Path.GetTempPath(), "DbQuery", "12_1.tif");
+        File.WriteAllText(other, "");
+        bool front = false;
+        foreach (bool unused in new[] { false, true })
+        {
+            container = query.GetBLOBContainer("localhost", 4000, m_sid, 1);
+            string file = container.GetBlobPage(container.Type, container.FileExtension, 1, ref front).FrontFileName;
+            if (unused) query.PurgeUnusedCache(); else container.PurgeEx();
+            Assert.False(File.Exists(file));
+            Assert.True(File.Exists(other));
+        }
+        File.Delete(other);
         var logon = new DbQuery();
         logon.GetBLOBContainer("localhost", 4000, "admin", "secret", 1);
         Assert.Equal(2, logon.GetBLOBContainer("localhost", 4001, "admin", "secret", 1).SidesCount);
@@ -201,6 +226,11 @@ public class ArchiveTests : IDisposable
             Assert.Equal(File.ReadAllBytes(m_store + "/samples/" + name), File.ReadAllBytes(file));
             Assert.Equal(name == "photo.jpg" ? ".jpg application/jpg" : ".RTF application/rtf", container.FileExtension + " " + container.Mime);
         }
+        using (var bitmap = new Bitmap(40, 30)) bitmap.Save(m_store + "/samples/scan.png", System.Drawing.Imaging.ImageFormat.Png);
+        string err = "";
+        Assert.True(m_archive.DepositDirect(m_samples + "scan.png", m_samples + "invoice.tag", 12, "test", 0, false, ref err), err);
+        BlobContainer png = query.GetBLOBContainer("localhost", 4000, m_sid, 3);
+        Assert.Equal(".png image/png", png.FileExtension + " " + png.Mime);
     }
 
     [Fact]

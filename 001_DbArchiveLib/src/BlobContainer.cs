@@ -530,9 +530,9 @@ namespace DbArchiveLib
             }
             else if (type == 12)
             {
-                // Type 12 is downloaded as PNG in GetBlobFile but labelled here as PDF.
-                extn = ".pdf";
-                mime = "application/pdf";
+                // Type 12 is downloaded as PNG in GetBlobFile.
+                extn = ".png";
+                mime = "image/png";
             }
             else if (type == DbArchiveIF.XML)
             {
@@ -632,8 +632,8 @@ namespace DbArchiveLib
             m_DList.Pages.Clear();
         }
         /// <summary>
-        /// Same as Purge, but removes every cached file whose name starts with the blob number,
-        /// which also catches the "(n)" duplicates.
+        /// Same as Purge, but removes every cached page file of the blob, which also catches the
+        /// "(n)" duplicates.
         /// </summary>
         public void PurgeEx()
         {
@@ -670,7 +670,7 @@ namespace DbArchiveLib
         }
         /// <summary>
         /// The back flag and positions play no part in which files are deleted: every file matching
-        /// "&lt;blob&gt;*" goes. A folder error is logged to the console, but the result stays
+        /// "&lt;blob&gt;_*" goes. A folder error is logged to the console, but the result stays
         /// true.
         /// </summary>
         private bool DeletePageCache(int blob, Page objpage, bool back)
@@ -682,9 +682,9 @@ namespace DbArchiveLib
             bool ballfilesdeleted = true;
 
             string cachefolderpath = Path.GetTempPath() + "DbQuery";
-            // The pattern also matches other blobs whose numbers start with these digits, for
-            // example 42 matches 421.
-            searchstring = blob.ToString() + "*";
+            // Page files are named "<blob>_<pos>", so the underscore keeps other blobs whose
+            // numbers start with these digits, for example 421, out of the match.
+            searchstring = blob.ToString() + "_*";
             if (!back)
                 nposition = objpage.FrontPosition;
             else

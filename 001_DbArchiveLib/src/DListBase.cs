@@ -230,7 +230,7 @@ namespace DbArchiveLib
                     }
                 }
 	        }
-	        catch (IOException e)
+	        catch (Exception e)
 	        {
 		        err = ("dl read. " + e.Message);
 		        return false;

@@ -23,10 +23,11 @@ namespace DbArchiveLib
         {
             foreach (Page objpage in Pages)
             {
+                // A list given with no folder keeps its names relative, beside the list.
                 if (objpage.FrontName != null)
-                    objpage.FrontFileName = Folder + "\\" + objpage.FrontName;
+                    objpage.FrontFileName = (Folder == "" ? "" : Folder + "\\") + objpage.FrontName;
                 if (objpage.BackName != null)
-                    objpage.BackFileName = Folder + "\\" + objpage.BackName;
+                    objpage.BackFileName = (Folder == "" ? "" : Folder + "\\") + objpage.BackName;
             }
         }
         /// <summary>

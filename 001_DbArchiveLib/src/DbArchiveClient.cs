@@ -226,7 +226,6 @@ namespace DbArchiveLib
             {
                 
                 // call DLL
-                m_SID = sid;
                 ret = DbArchiveIF.DbCSSetLogonToken(connection, sid);
                 if (ret < 0)
                     return 0;
@@ -240,8 +239,10 @@ namespace DbArchiveLib
                     DbArchiveIF.DbCSDisconnect(connection);
                     m_connection = DbArchiveIF.DbCSConnect(m_servername, m_port);
                     DbArchiveIF.DbCSSetLogonToken(m_connection, 0);
+                    m_SID = 0;
                     return 0;   // no valid permissions
                 }
+                m_SID = sid;
 
                 return numdoctypes;
             }

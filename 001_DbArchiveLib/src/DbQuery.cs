@@ -75,8 +75,8 @@ namespace DbArchiveLib
             }
         }
         /// <summary>
-        /// Deletes every file named "&lt;blob&gt;*" and removes the marker only when all deletions
-        /// succeed, so a later pass retries.
+        /// Deletes every file of the blob ("&lt;blob&gt;.dl", "&lt;blob&gt;_*") and removes the
+        /// marker only when all deletions succeed, so a later pass retries.
         /// </summary>
         private void DeleteBlobFiles(int blob)
         {
@@ -94,6 +94,8 @@ namespace DbArchiveLib
 
                 foreach (string file in dirs)
                 {
+                    // A digit after the number means another blob, such as 12 for blob 1.
+                    if (char.IsDigit(Path.GetFileName(file)[searchstring.Length - 1])) continue;
                     bret = FileHandler.DeleteFile(file);
                     if (!bret) ballfilesdeleted = false;
                     Console.WriteLine(file);
@@ -158,7 +160,7 @@ namespace DbArchiveLib
         }
         /// <summary>
         /// Same as the token overload, but logs on only when no session exists yet (a new connection
-        /// gets the existing session's token), and marks the session for automatic log-off.
+        /// gets the existing session's token), and marks a session it opened for automatic log-off.
         /// </summary>
         public BlobContainer GetBLOBContainer(string servername, int port, string username, string password, int blob)
         {
@@ -192,13 +194,13 @@ namespace DbArchiveLib
                     LastErrorMessage = "DbArchive logon authentication failed. " + LastLogonErr;
                     return null;
                 }
+                m_autologoff = true;
             }
             else if (nret != 0 && RemoteSetLogonToken(Connection, SID) <= 0)
             {
                 LastErrorMessage = "Unable to set DbArchive logon token.";
                 return null;
             }
-            m_autologoff = true;
 
             m_blobcontainer = new BlobContainer();
 

@@ -922,6 +922,7 @@ namespace DbArchiveLib
             string err = null;
             if (!tc.Write(strtagfilename, ref err))
             {
+                m_lasterrormessage = err;
                 LogDbDeposit.Write(err, 20, 2);
                 if (blogtoarchive)
                     DbArchiveIF.DbCSFELogMessage(m_connection, strsource, err);

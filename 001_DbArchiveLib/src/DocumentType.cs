@@ -267,20 +267,20 @@ namespace DbArchiveLib
             if (hdoctype == 0)
                 return false;
 
+            // A rejected type's handle is released, as it is not kept.
             RemoteGetDocumentTypeName(hdoctype); 
             if(m_Name == null)
-                return false;
+                { RemoteReleaseDocumentType(hdoctype); return false; }
             if(m_Name.Length == 0)
-                return false;
-            // Names starting with "_" mark hidden types, which are rejected; the handle got above
-            // is not released on this path.
+                { RemoteReleaseDocumentType(hdoctype); return false; }
+            // Names starting with "_" mark hidden types, which are rejected.
             if(m_Name.Substring(0, 1) == "_") // dont return hidden types
-                return false;
+                { RemoteReleaseDocumentType(hdoctype); return false; }
 
             RemoteGetPermissions(hdoctype);
             // Bit 1 of the flags also marks a hidden type.
             if(Convert.ToBoolean(m_Permissions & 1))  // dont return hidden types
-                return false;
+                { RemoteReleaseDocumentType(hdoctype); return false; }
 
             RemoteGetDocumentTypeDisplayName(hdoctype);
 
@@ -390,6 +390,7 @@ namespace DbArchiveLib
             // DbArchive is null until RemoteGetDocumentType has succeeded, so calling this earlier
             // throws.
             ls = DbArchiveIF.CreateLinkSearch(DbArchive.Connection, m_Name);
+            m_links.Clear();
             hmem = DbArchiveIF.DbCSGetLinks(DbArchive.Connection, ls, ref numlinks);
             // Links the server cannot read are skipped, so the Links count may be less than
             // numlinks.

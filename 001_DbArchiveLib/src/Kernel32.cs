@@ -23,10 +23,9 @@ namespace DbArchiveLib
 
         public static string ToShortPathName(string longName)
         {
-            // The buffer holds as many characters as the long name. The API leaves it empty and
-            // returns the size it needs when the short form does not fit, so callers then get an
-            // empty string.
-            StringBuilder s = new StringBuilder(longName.Length);
+            // The buffer holds as many characters as the long name and its terminating null, which
+            // a short form never exceeds.
+            StringBuilder s = new StringBuilder(longName.Length + 1);
             // Convert.ToUInt16 throws OverflowException for capacities above 65535, so paths
             // longer than that fail here rather than in the API.
             UInt32 iSize = Convert.ToUInt16(s.Capacity);

@@ -339,7 +339,7 @@ namespace V1DocumentList
                 }
                 return (true);
             }
-            catch(IOException ioe)
+            catch(Exception ioe)
             {
                 err = "dl read. " + ioe.Message;
 
