@@ -38,10 +38,15 @@ public class AnnotationTests
     {
         using (var h = new ViewerHarness())
         {
+            // A character split between two reads of the reply comes through whole.
+            string file = Path.Combine(h.Data, "blobs/1001.annotations"), text = File.ReadAllText(file);
+            int value = System.Text.Encoding.UTF8.GetByteCount(text.Substring(0, text.IndexOf("VALUE:") + 6));
+            string note = new string('x', 2047 - value) + "\u00e9 OK";
+            File.WriteAllText(file, text.Replace("Checked against order\\nOK", note));
             h.Open("1001", "2", "3");
             h.Click("tbbtnDisplayAnnotations");
             var display = h.Field<uctlImageViewer>("dbBlobDisplay1");
-            Assert.Equal(new[] { "Checked against order\nOK" }, display.Annotations.Select(a => a.Text));
+            Assert.Equal(new[] { note }, display.Annotations.Select(a => a.Text));
             h.Click("tbbtnNext");
             Assert.Equal(new[] { "Signature missing" }, display.Annotations.Select(a => a.Text));
         }

@@ -49,6 +49,8 @@ public class PrintTests
             File.WriteAllLines(Path.Combine(h.Data, "blobs/2003.txt"), Enumerable.Range(1, 121).Select(i => "LINE" + i + (i == 60 ? " " + words + " END" : "")));
             var handler = new DbPrintHandler();
             handler.AddURLRef(h.Host + "/dbwebq?DbQCMD=GETBLOBCACHE&BLOB=2003&PAGEIDX=1", (int)DbPrintType.TEXT);
+            // A local text file that can't be opened prints nothing, not the text before it.
+            handler.AddPrintRef(Path.Combine(h.Data, "nosuch.txt"), (int)DbPrintType.TEXT);
             handler.AddStringPrintDirect("Index:1, Type:Note, Text:" + words + ", User name:tester, Page no:2");
             // The printer's own graphics, written to a file; what lies off the page is not in its text.
             string file = Path.GetTempFileName();

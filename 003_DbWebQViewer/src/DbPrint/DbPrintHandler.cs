@@ -192,7 +192,7 @@ namespace DbPrint
             {
                 culture = CultureInfo.CreateSpecificCulture("");
             }
-            string dummy = now.ToString("dd/MM/yyyy hh:mm:ss", culture);
+            string dummy = now.ToString("dd/MM/yyyy HH:mm:ss", culture);
 
             // Write errors are ignored so logging can never interrupt printing.
             try
@@ -212,13 +212,14 @@ namespace DbPrint
             // them. On failure strerrmsg holds the reason.
             try
             {
-                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(String.Format(URIsend));
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(URIsend);
                 httpWebRequest.Method = "GET";
                 HTTPResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-                // Any status other than OK returns false.
+                // Any status other than OK closes the response and returns false.
                 if (HttpStatusCode.OK != HTTPResponse.StatusCode)
                 {
                     strerrmsg = "HTTP Response error " + HTTPResponse.StatusCode;
+                    HTTPResponse.Close();
                     return false;
                 }
 
@@ -290,8 +291,7 @@ namespace DbPrint
             string strerrmsg = "";
 
             // Returns false only when a web address cannot be fetched. A local file that fails to
-            // open is reported and leaves the reader null, which makes BuildReadLines return at
-            // once.
+            // open is reported and leaves the reader null, so BuildReadLines leaves no lines.
             if (nlocation == 2)
             {
                 LogMessage("Print to: " + strref);
@@ -396,9 +396,11 @@ namespace DbPrint
 
                 try
                 {
-                    // The image is decoded while the response is still open. On failure the
-                    // request is closed before returning.
-                    image = Image.FromStream(stream);
+                    // The image is decoded from a copy of the response, which it keeps as long as
+                    // it lives. On failure the request is closed before returning.
+                    MemoryStream copy = new MemoryStream();
+                    stream.CopyTo(copy);
+                    image = Image.FromStream(copy);
                 }
                 catch (Exception e)
                 {
@@ -533,7 +535,8 @@ namespace DbPrint
             // margins.
             string line = null;
 
-            // A null reader leaves m_readlines as it was.
+            // A null reader leaves m_readlines empty.
+            m_readlines.Clear();
             if (streamreader == null) return;
 
             Rectangle rectmargins;
@@ -542,8 +545,6 @@ namespace DbPrint
             rectmargins.Y = TextBounds(e).Top;
             rectmargins.Height = TextBounds(e).Height;
             rectmargins.Width = TextBounds(e).Width;
-
-            m_readlines.Clear();
 
             int linelength = MaxChars(objfont, e, rectmargins);
 
@@ -687,6 +688,7 @@ namespace DbPrint
                     textformat.SetTabStops(0f, tabs);
 
                     e.Graphics.DrawString(line, objfont, Brushes.Black, leftMargin, yPos, textformat);
+                    textformat.Dispose();
 
                     m_textlineidx++;
                     count++;
@@ -708,12 +710,15 @@ namespace DbPrint
                 }
                 else
                 {
-                    // Indices are reset so the document can be printed again.
+                    // Indices are reset so the document can be printed again, and an image left
+                    // from an earlier entry is released.
+                    TryDisposeImage(m_image);
                     m_textlineidx = 0;
                     m_refidx = 0;
                     e.HasMorePages = false;
                 }
             }
+            objfont.Dispose();
         }
 
         //C#
@@ -742,6 +747,7 @@ namespace DbPrint
                         m_textlineidx = 0;
                         m_refidx = 0;
                         e.HasMorePages = false;
+                        objfont.Dispose();
                         return;
                     }
 
@@ -778,6 +784,7 @@ namespace DbPrint
                     textformat.SetTabStops(0f, tabs);
 
                     e.Graphics.DrawString(line, objfont, Brushes.Black, leftMargin, yPos, textformat);
+                    textformat.Dispose();
 
                     m_textlineidx++;
                     count++;
@@ -795,11 +802,13 @@ namespace DbPrint
                 }
                 else
                 {
+                    TryDisposeImage(m_image);
                     m_textlineidx = 0;
                     m_refidx = 0;
                     e.HasMorePages = false;
                 }
             }
+            objfont.Dispose();
         }
 
         //C#

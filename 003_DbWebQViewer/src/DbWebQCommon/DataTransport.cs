@@ -9,7 +9,8 @@ namespace DbWebQCommon
     {
         /// <summary>
         /// Returns true only with an open response, stream and reader, which the caller must
-        /// release with DbHTTPCloseHttpRequest. A non-OK status returns false with strerrmsg unset.
+        /// release with DbHTTPCloseHttpRequest. A non-OK status closes the response and returns false
+        /// with strerrmsg unset.
         /// </summary>
         public static bool DbHTTPOpenHttpRequest(string URIsend,
                                                     ref HttpWebResponse HTTPResponse,
@@ -19,7 +20,7 @@ namespace DbWebQCommon
         {
             try
             {
-                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(string.Format(URIsend));
+                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(URIsend);
 
                 webRequest.Method = "GET";
 
@@ -27,6 +28,7 @@ namespace DbWebQCommon
 
                 if (HttpStatusCode.OK != HTTPResponse.StatusCode)
                 {
+                    HTTPResponse.Close();
                     return false;
                 }
 
@@ -106,8 +108,8 @@ namespace DbWebQCommon
         }
 
         /// <summary>
-        /// Each 2048-byte block is decoded on its own, so a multi-byte UTF-8 character split across
-        /// blocks decodes wrongly. Any charset other than UTF-8 uses the system default code page.
+        /// The stream is read in 2048-byte blocks through one decoder, so a multi-byte character split
+        /// across blocks decodes whole. Any charset other than UTF-8 uses the system default code page.
         /// The title argument is not used.
         /// </summary>
         public static string ReadURLStream(Stream HTTPStream,
@@ -120,16 +122,16 @@ namespace DbWebQCommon
             byte[] Buffer = new byte[nBuff];
             string sread = "";
             string sout = "";
+            Encoding encoding = (enc.ToUpper() == "UTF-8") ? System.Text.Encoding.UTF8 : System.Text.Encoding.Default;
+            Decoder decoder = encoding.GetDecoder();
+            char[] chars = new char[encoding.GetMaxCharCount(nBuff)];
 
             try
             {
 
                 while ((nRead = HTTPStream.Read(Buffer, 0, nBuff)) > 0)
                 {
-                    if (enc.ToUpper() == "UTF-8")
-                        sout = System.Text.Encoding.UTF8.GetString(Buffer, 0, nRead);
-                    else
-                        sout = System.Text.Encoding.Default.GetString(Buffer, 0, nRead);
+                    sout = new string(chars, 0, decoder.GetChars(Buffer, 0, nRead, chars, 0));
 
                     sread += sout;
                 }
