@@ -22,6 +22,19 @@ public class ViewerTests
     }
 
     [Fact]
+    public void SettingsThatDoNotParseKeepTheirDefaults()
+    {
+        using (var h = new ViewerHarness())
+        {
+            h.Setting("EmailEnabled", "yes");
+            h.Setting("AnnotationsFontSize", "12.5");
+            h.Open("1001", "2", "3");
+            Assert.True(h.Field<ToolStripItem>("tbbtnMailSplit").Enabled);
+            Assert.Equal(20, h.Field<DbWebQCommon.DbIniSettings>("m_dbinisettings").AnnotationsFontSize);
+        }
+    }
+
+    [Fact]
     public void NextAndLastReachLastSideAndDisableThemselves()
     {
         using (var h = new ViewerHarness())

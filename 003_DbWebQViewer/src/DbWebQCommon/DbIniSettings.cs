@@ -434,12 +434,12 @@ namespace DbWebQCommon
                 if(setting.ToUpper() == "EMAILENABLED")
                 {
                     // Boolean settings use Boolean.TryParse. Only "true" or "false" in any letter
-                    // case are accepted; "1" or "yes" leave the flag unset.
-                    if (Boolean.TryParse(setvalue, out m_emailenabled)) m_bemailenabledset = true;
+                    // case are accepted; "1" or "yes" leave the flag unset and the value as it was.
+                    if (TryParse(setvalue, ref m_emailenabled)) m_bemailenabledset = true;
                 }
                 else if(setting.ToUpper() == "EMAILLOOKUPENABLED")
                 {
-                    if (Boolean.TryParse(setvalue, out m_emaillookupenabled)) m_bemaillookupenabledset = true;
+                    if (TryParse(setvalue, ref m_emaillookupenabled)) m_bemaillookupenabledset = true;
                 }
                 else if(setting.ToUpper() == "EMAILTYPE")
                 {
@@ -451,15 +451,15 @@ namespace DbWebQCommon
                             
                 else if(setting.ToUpper() == "EMAILTOPDF")
                 {
-                    if (Boolean.TryParse(setvalue, out m_emailtopdf)) m_bemailtopdfset = true;
+                    if (TryParse(setvalue, ref m_emailtopdf)) m_bemailtopdfset = true;
                 }
                 else if(setting.ToUpper() == "FAXENABLED")
                 {
-                    if (Boolean.TryParse(setvalue, out m_faxenabled)) m_bfaxenabledset = true;
+                    if (TryParse(setvalue, ref m_faxenabled)) m_bfaxenabledset = true;
                 }
                 else if(setting.ToUpper() == "FAXLOOKUPENABLED")
                 {
-                    if (Boolean.TryParse(setvalue, out m_faxlookupenabled)) m_bfaxlookupenabledset = true;
+                    if (TryParse(setvalue, ref m_faxlookupenabled)) m_bfaxlookupenabledset = true;
                 }
                 else if(setting.ToUpper() == "FAXTYPE")
                 {
@@ -468,7 +468,7 @@ namespace DbWebQCommon
                 }
                 else if(setting.ToUpper() == "PRINTENABLED")
                 {
-                    if (Boolean.TryParse(setvalue, out m_printenabled)) m_bprintenabledset = true;
+                    if (TryParse(setvalue, ref m_printenabled)) m_bprintenabledset = true;
                 }
                 else if(setting.ToUpper() == "PRINTIMAGETYPE")
                 {
@@ -482,56 +482,56 @@ namespace DbWebQCommon
                 }
                 else if(setting.ToUpper() == "EMAILMULTIPAGETIFFS")
                 {
-                    if (Boolean.TryParse(setvalue, out m_emailmultipagetiffs)) m_bemailmultipagetiffsset = true;
+                    if (TryParse(setvalue, ref m_emailmultipagetiffs)) m_bemailmultipagetiffsset = true;
                 }
                 else if(setting.ToUpper() == "ANNOTATIONHEADER")
                 {
-                    if (Boolean.TryParse(setvalue, out m_annotationheader)) m_bannotationheaderset = true;
+                    if (TryParse(setvalue, ref m_annotationheader)) m_bannotationheaderset = true;
                 }
                 else if(setting.ToUpper() == "ANNOTATIONSDISPLAY")
                 {
-                    if (Boolean.TryParse(setvalue, out m_annotationsdisplay)) m_bannotationsdisplayset = true;
+                    if (TryParse(setvalue, ref m_annotationsdisplay)) m_bannotationsdisplayset = true;
                 }
                 else if(setting.ToUpper() == "ANNOTATIONGRAPHICAL")
                 {
                     // The key is singular (ANNOTATIONGRAPHICAL) while the field and property use
                     // the plural.
-                    if (Boolean.TryParse(setvalue, out m_annotationsgraphical)) m_bannotationsgraphicalset = true;
+                    if (TryParse(setvalue, ref m_annotationsgraphical)) m_bannotationsgraphicalset = true;
                 }
                 else if(setting.ToUpper() == "ANNOTATIONSPRINT")
                 {
-                    if (Boolean.TryParse(setvalue, out m_annotationsprint)) m_bannotationsprintset = true;
+                    if (TryParse(setvalue, ref m_annotationsprint)) m_bannotationsprintset = true;
                 }
                 else if(setting.ToUpper() == "LINKSENABLED")
                 {
-                    if (Boolean.TryParse(setvalue, out m_linksenabled)) m_blinksenabledset = true;
+                    if (TryParse(setvalue, ref m_linksenabled)) m_blinksenabledset = true;
                 }
                 else if(setting.ToUpper() == "ANNOTATIONSFONTSIZE")
                 {
-                    // The flag is set only when the value parses as a 32-bit integer; "12.5" or an
-                    // empty value does not count.
-                    if (Int32.TryParse(setvalue, out m_annotationsfontsize)) m_bannotationsfontsizeset = true;
+                    // The flag and value are set only when the value parses as a 32-bit integer;
+                    // "12.5" or an empty value does not count.
+                    if (TryParse(setvalue, ref m_annotationsfontsize)) m_bannotationsfontsizeset = true;
                 }
                 else if(setting.ToUpper() == "TIFMULTI.DLL")
                 {
                     // The key includes the ".DLL" suffix and is matched literally.
-                    if (Boolean.TryParse(setvalue, out m_usetifmulti)) m_busetifmultiset = true;
+                    if (TryParse(setvalue, ref m_usetifmulti)) m_busetifmultiset = true;
                 }
                 else if(setting.ToUpper() == "DELETEPOSTEMAIL")
                 {
-                    if (Boolean.TryParse(setvalue, out m_deletepostemail)) m_bdeletepostemailset = true;
+                    if (TryParse(setvalue, ref m_deletepostemail)) m_bdeletepostemailset = true;
                 }
                 else if(setting.ToUpper() == "DELETEPOSTFAX")
                 {
-                    if (Boolean.TryParse(setvalue, out m_deletepostfax)) m_bdeletepostfaxset = true;
+                    if (TryParse(setvalue, ref m_deletepostfax)) m_bdeletepostfaxset = true;
                 }
                 else if(setting.ToUpper() == "VIEWDUPLEX")
                 {
-                    if (Boolean.TryParse(setvalue, out m_viewduplex)) m_bviewduplexset = true;
+                    if (TryParse(setvalue, ref m_viewduplex)) m_bviewduplexset = true;
                 }
                 else if(setting.ToUpper() == "OLDFAXCLIENT")
                 {
-                    if (Boolean.TryParse(setvalue, out m_oldfaxclient)) m_boldfaxclientset = true;
+                    if (TryParse(setvalue, ref m_oldfaxclient)) m_boldfaxclientset = true;
                 }
                 else if(setting.ToUpper() == "HTMLCHARSET")
                 {
@@ -550,7 +550,7 @@ namespace DbWebQCommon
                 }
                 else if(setting.ToUpper() == "ADOBESHOWTOOLBAR")
                 {
-                    if (Boolean.TryParse(setvalue, out m_adobeshowtoolbar)) m_badobeshowtoolbarset = true;
+                    if (TryParse(setvalue, ref m_adobeshowtoolbar)) m_badobeshowtoolbarset = true;
                 }
                 else
                     continue ;
@@ -562,6 +562,25 @@ namespace DbWebQCommon
             return true ;
         }
         #endregion
+
+        /// <summary>
+        /// Stores a value that parses into field; one that doesn't leaves the field as it was.
+        /// </summary>
+        private static bool TryParse(string value, ref bool field)
+        {
+            bool parsed;
+            if (!Boolean.TryParse(value, out parsed)) return false;
+            field = parsed;
+            return true;
+        }
+
+        private static bool TryParse(string value, ref int field)
+        {
+            int parsed;
+            if (!Int32.TryParse(value, out parsed)) return false;
+            field = parsed;
+            return true;
+        }
 
         #region Private variables (class member data)
 
