@@ -1,3 +1,4 @@
+using System.Drawing;
 using DbArchiveLib;
 using Xunit;
 
@@ -25,5 +26,17 @@ public class CommonTests
     public void UnknownTypeIsNotValid()
     {
         Assert.False(Common.BLOBValid(500));
+    }
+
+    [Fact]
+    public void BitonalConversionWeighsRedGreenAndBlue()
+    {
+        using (var colour = new Bitmap(2, 1))
+        {
+            colour.SetPixel(0, 0, Color.FromArgb(200, 200, 0));
+            colour.SetPixel(1, 0, Color.White);
+            using (Bitmap bitonal = new DbWebQCommon.ImageProcessor().ConvertToBitonal(colour))
+                Assert.Equal(new[] { Color.Black.ToArgb(), Color.White.ToArgb() }, new[] { bitonal.GetPixel(0, 0).ToArgb(), bitonal.GetPixel(1, 0).ToArgb() });
+        }
     }
 }

@@ -90,6 +90,8 @@ namespace DbWebQCommon
         public void JoinTIFFImages(string outfile, EncoderValue tiffcompression)
         {
             int nCt = 0;
+            Bitmap firstBitmap = null;
+            Bitmap subbitMap = null;
 
             try
             {
@@ -124,9 +126,6 @@ namespace DbWebQCommon
                 ep.Param[1] = new EncoderParameter(System.Drawing.Imaging.Encoder.Compression, (long)tiffcompression);
 
                 // get a reference to the image frame dimension list
-                Bitmap firstBitmap = null;
-
-                Bitmap subbitMap;
 
                 foreach (string s in m_filenames)
                 {
@@ -179,6 +178,9 @@ namespace DbWebQCommon
             }
             catch (Exception dbe)
             {
+                // The open images are released so their files are not left locked.
+                if (subbitMap != null) subbitMap.Dispose();
+                if (firstBitmap != null) firstBitmap.Dispose();
                 throw new Exception("Failed during image join operation, " + dbe.ToString());
             }
         }
@@ -225,9 +227,14 @@ namespace DbWebQCommon
                 throw new Exception("Unable to process image format, " + ie.ToString());
             }
 
-            SaveTIFF(bmp, outfile, tiffcompression);
-
-            bmp.Dispose();
+            try
+            {
+                SaveTIFF(bmp, outfile, tiffcompression);
+            }
+            finally
+            {
+                bmp.Dispose();
+            }
         }
 
         // convert colour to bi-tonal
@@ -308,9 +315,10 @@ namespace DbWebQCommon
 
 			for(int x=0; x < width; x++)
 			{
-			// Compute pixel brightness (i.e. total of Red, Green, and Blue values)
+			// Compute pixel brightness (i.e. total of Red, Green, and Blue values; the bytes are
+			// blue, green, red and alpha)
 
-			pixelTotal=sourceBuffer[sourceIndex+1] + sourceBuffer[sourceIndex+2] + sourceBuffer[sourceIndex+3];
+			pixelTotal=sourceBuffer[sourceIndex] + sourceBuffer[sourceIndex+1] + sourceBuffer[sourceIndex+2];
 
 			if(pixelTotal > threshold)
 			{
@@ -351,6 +359,9 @@ namespace DbWebQCommon
 
 			destination.UnlockBits(destinationData);	
 
+			// The 32bpp copy made above is released.
+			if (source != original) source.Dispose();
+
 			return destination;
 
 		}
@@ -373,9 +384,14 @@ namespace DbWebQCommon
                 throw new Exception("Unable to process image format, " + ie.ToString());
             }
 
-            SaveJPEG(bmp, outfile, quality);
-
-            bmp.Dispose();
+            try
+            {
+                SaveJPEG(bmp, outfile, quality);
+            }
+            finally
+            {
+                bmp.Dispose();
+            }
         }
 
 		public void SaveJPEGImage(Bitmap bmp, string outfile, int quality)
