@@ -18,7 +18,9 @@ public class ExportTests
         string outbox = ViewerHarness.NewOutbox("DBMAPI_OUTBOX");
         using (var h = new ViewerHarness())
         {
-            h.Open("", "", "", Selection("MULTIEMAIL", "A100;A200"));
+            // A tag value with a reserved character reaches the server as it is.
+            File.WriteAllText(Path.Combine(h.Data, "blobs/1001.tags"), "INVOICES\nACCOUNT:A&100\nINVOICE:5001\n");
+            h.Open("", "", "", Selection("MULTIEMAIL", "A&100;A200"));
             Assert.Equal(new[] { "1001.tif", "1002.tif" }, ViewerHarness.Sent(outbox, "*.tif").Select(Path.GetFileName).OrderBy(n => n));
             Assert.Single(ViewerHarness.Sent(outbox, "message.txt"));
         }

@@ -67,12 +67,12 @@ namespace DbWebQViewer
         public string TagsToURLPart()
         {
             // Tags are numbered by list position. Example: type "INV" with one tag A:1 gives
-            // "DocId=INV&T0F=A&T0V=1". Names and values are inserted exactly as stored.
+            // "DocId=INV&T0F=A&T0V=1". Names and values are URL-encoded (UTF-8).
             string part = "DocId=" + m_documenttypename;
             for (int i = 0; i < m_names.Count; i++)
             {
-                part = part + "&T" + i + "F=" + m_names[i];
-                part = part + "&T" + i + "V=" + m_values[i];
+                part = part + "&T" + i + "F=" + System.Web.HttpUtility.UrlEncode(m_names[i]);
+                part = part + "&T" + i + "V=" + System.Web.HttpUtility.UrlEncode(m_values[i]);
             }
             return part;
         }
