@@ -94,6 +94,16 @@ public class AnnotationTests
             h.Click("mnuitAnnotDelete");
             Assert.Equal(2, Stored(h).Length);
             Assert.DoesNotContain("Checked against order", string.Join("", Stored(h)));
+
+            // A new annotation whose creation has not gone through yet goes with a later edit.
+            var pending = h.Field<DbWebQViewer.DocumentAnnotations>("m_annotations").Annotations[0];
+            pending.IsNew = pending.IsDirty = true;
+            pending.IsDeleted = false;
+            list.Items[0].Selected = true;
+            h.Answer = Enter("Signature checked");
+            h.Click("mnuitAnnotEdit");
+            Assert.Equal(3, Stored(h).Length);
+            Assert.Contains("VALUE:Signature checked", Stored(h)[1]);
         }
     }
 }

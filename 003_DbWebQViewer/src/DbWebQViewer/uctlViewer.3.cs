@@ -1331,13 +1331,14 @@ namespace DbWebQViewer
       p1.ShowDialog();
       if (!p1.OKClicked)
       {
-        p1.Close();
+        p1.Dispose();
         return;
       }
       
       // Setup parameters
 
       strprinter = p1.PrinterName;
+      p1.Dispose();
       string strtags = this.m_tags.TagsToURLPart();
 
       // Build URI

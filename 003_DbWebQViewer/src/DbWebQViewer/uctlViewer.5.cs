@@ -388,12 +388,12 @@ namespace DbWebQViewer
             fax.FaxNumber = number;
             fax.Company = company;
             fax.Subject = subject;
-            // The dialog is closed explicitly on both paths because it is not wrapped in a using
+            // The dialog is disposed explicitly on both paths because it is not wrapped in a using
             // block.
             fax.ShowDialog();
             if (!fax.OKClicked)
             {
-                fax.Close();
+                fax.Dispose();
                 return;
             }
             name = fax.FaxName;
@@ -409,7 +409,7 @@ namespace DbWebQViewer
             {
                 message = "Attached are the documents that have been retrieved from the DbArchive system.";
             }
-            fax.Close();
+            fax.Dispose();
             url = ((this.m_dbwebqhosturl + this.m_dbwebqurl) + "?" + this.m_dbqcmdname + "=SVRFAX&" + this.m_sidname + "=" + this.m_sidvalue) + "&" + this.m_blobname + "=" + this.m_blobvalue;
             // Without both a name and a number nothing is sent, and the user gets no message.
             if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(number))
@@ -457,8 +457,8 @@ namespace DbWebQViewer
             {
                 subject = defaultsubject;
             }
-            // Attachments are downloaded before the type check. For blob type 3 the download
-            // result is then ignored and the request file lists whatever m_faxattachments holds.
+            // Attachments are downloaded before the type check; a failed download stops the fax
+            // for every type.
             downloaded = this.DownloadFaxAttachments(selectedonly);
             if (this.m_blobtype != 3)
             {
@@ -473,6 +473,10 @@ namespace DbWebQViewer
                 {
                     return;
                 }
+            }
+            else if (!downloaded)
+            {
+                return;
             }
             // The path of the fax program comes from a per-user registry setting. When it is
             // empty, no request file is written.
@@ -1021,6 +1025,7 @@ namespace DbWebQViewer
             // The text is copied back even when the user cancels. Callers must check the
             // DialogResult before using it.
             value = box.Text;
+            form.Dispose();
             return result;
         }
     }

@@ -141,10 +141,9 @@ namespace DbWebQViewer
 				if (m_annotationsdownloaded == false) return;
 
 			urlstr = m_dbwebqhosturl + m_dbwebqurl + "?" + m_dbqcmdname + "=" + "CREATEANNOTATION" + "&" + m_sidname + "=" + m_sidvalue + "&" + m_blobname + "=" + m_blobvalue;
-			// Text is URL-encoded, but user, date, time and font name are appended as they are.
-			// Values containing '&' or '=' would change how the query string splits.
-			urlstr += "&" + "T0F=ARCH_USER" 		+ "&" + "T0V=" + ((Annotation)objdocannot.GraphicalData).UserData
-				   +  "&" + "T1F=ARCH_DATE" 	+ "&" + "T1V=" + objdocannot.Date
+			// Text, user, date, time and font name are URL-encoded.
+			urlstr += "&" + "T0F=ARCH_USER" 		+ "&" + "T0V=" + URLEncodeData(((Annotation)objdocannot.GraphicalData).UserData)
+				   +  "&" + "T1F=ARCH_DATE" 	+ "&" + "T1V=" + URLEncodeData(objdocannot.Date)
 				   +  "&" + "T2F=BLOB" 			+ "&" + "T2V=" + m_blobvalue
 				   +  "&" + "T3F=TYPE" 			+ "&" + "T3V=3"
 				   +  "&" + "T4F=VALUE" 		+ "&" + "T4V=" + URLEncodeData(((Annotation)objdocannot.GraphicalData).Text)
@@ -154,8 +153,8 @@ namespace DbWebQViewer
 				   +  "&" + "T8F=HEIGHT" 		+ "&" + "T8V=" + ((Annotation)objdocannot.GraphicalData).Height
 				   +  "&" + "T9F=BACK_COLOUR" 	+ "&" + "T9V=" + DocumentAnnotations.ARGB2BGRValue(((Annotation)objdocannot.GraphicalData).BackColor)
 				   +  "&" + "T10F=FORE_COLOUR" 	+ "&" + "T10V=" + DocumentAnnotations.ARGB2BGRValue(((Annotation)objdocannot.GraphicalData).ForeColor)
-				   +  "&" + "T11F=TIME" 		+ "&" + "T11V=" + objdocannot.Time
-				   +  "&" + "T12F=FONT_NAME" 	+ "&" + "T12V=" + ((Annotation)objdocannot.GraphicalData).FontName
+				   +  "&" + "T11F=TIME" 		+ "&" + "T11V=" + URLEncodeData(objdocannot.Time)
+				   +  "&" + "T12F=FONT_NAME" 	+ "&" + "T12V=" + URLEncodeData(((Annotation)objdocannot.GraphicalData).FontName)
 				   +  "&" + "T13F=FONT_SIZE" 	+ "&" + "T13V=" + ((Annotation)objdocannot.GraphicalData).FontSize
 				   +  "&" + "T14F=PG_NO" 		+ "&" + "T14V=" + objdocannot.PageIdx;
 					
@@ -167,12 +166,14 @@ namespace DbWebQViewer
 			}
 				
 			string strout = DataTransport.ReadURLStream(objstreamtorecv, "Save New Annotation", m_const_asc_name, ref strreason);
+			// Only this annotation's flags are cleared: the save loop that calls this goes on with
+			// the other changes.
 			if (strout == null)
 			{
 				MessageBox.Show(strreason, "Save New Annotation", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-				ResetAnnotationChanges();
+				objdocannot.IsDirty = objdocannot.IsNew = false;
 			}
-			else if (IsServerProcessError(strout, "Save New Annotation") == false) ResetAnnotationChanges();
+			else if (IsServerProcessError(strout, "Save New Annotation") == false) objdocannot.IsDirty = objdocannot.IsNew = false;
 
 			DataTransport.DbHTTPCloseHttpRequest(ref wr, ref objstreamtorecv, ref strmrdr, ref strreason);
 			}
@@ -307,6 +308,7 @@ namespace DbWebQViewer
 
 				if (lvAnnotations.SelectedItems.Count == 0) return;
 				ListViewItem objlstviewitem = lvAnnotations.SelectedItems[0];
+				int nrow = objlstviewitem.Index;
 				if (int.TryParse(objlstviewitem.Tag.ToString(), out apos) == false) return;
 
 				if (apos > m_annotations.Annotations.Count) return;
@@ -316,11 +318,12 @@ namespace DbWebQViewer
 
 				SaveAnnotations();
 				RefreshVisibleAnnotListView();
-				// After the refresh the list may be shorter, so the selection moves to the last
-				// remaining row. If the list is empty, apos becomes -1 and nothing is selected.
-				if (apos >= lvAnnotations.Items.Count) apos = lvAnnotations.Items.Count - 1;
-				if (apos < 0) return;
-				SelectAnnotationInLv(apos);
+				// The row that took the deleted one's place is selected. After the refresh the
+				// list may be shorter, so the selection moves to the last remaining row. If the
+				// list is empty, nrow becomes -1 and nothing is selected.
+				if (nrow >= lvAnnotations.Items.Count) nrow = lvAnnotations.Items.Count - 1;
+				if (nrow < 0) return;
+				SelectAnnotationInLv(nrow);
 			}
 
 			private void SelectAnnotationInLv(int ntag)
@@ -430,9 +433,8 @@ namespace DbWebQViewer
 				{
 					if (objdocannot.IsDeleted == false)
 					{
-						// Fields are quoted, but quotes inside the note text are not doubled, so
-						// such text breaks the CSV field.
-						strline = ndex + ",\"" + ((Annotation)objdocannot.GraphicalData).Date + "\",\"" + ((Annotation)objdocannot.GraphicalData).Time + "\",\"" + ((Annotation)objdocannot.GraphicalData).UserData + "\",\"" + ((Annotation)objdocannot.GraphicalData).Text + "\"";
+						// Fields are quoted, and quotes inside the note text are doubled.
+						strline = ndex + ",\"" + ((Annotation)objdocannot.GraphicalData).Date + "\",\"" + ((Annotation)objdocannot.GraphicalData).Time + "\",\"" + ((Annotation)objdocannot.GraphicalData).UserData + "\",\"" + ((Annotation)objdocannot.GraphicalData).Text.Replace("\"", "\"\"") + "\"";
 						strout += (strline + "\r\n");
 						ndex++;
 					}
@@ -557,6 +559,7 @@ namespace DbWebQViewer
 
 				find._findNext += new Common.FindNext(find_findNext);
 				find.ShowDialog();
+				find.Dispose();
 			}
 
 			private void find_findNext(string findText, bool isMatchWholeWord, bool isMatchCase, ref bool isFound)
@@ -722,7 +725,7 @@ namespace DbWebQViewer
 					RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\ElviRa\\DbWebQ\\Settings", "PrintAnnotations", (object)m_gbPrintAnnotations.ToString());
 				}
 
-				options.Close();
+				options.Dispose();
 			}
 
 			protected override void Dispose(bool disposing)

@@ -237,8 +237,9 @@ namespace DbWebQViewer
             InitializeComponent();
 
             // The callback accepts a server certificate only when there are no SSL policy errors.
-            // It is kept in a static field, and each new control adds it again to the process-wide
-            // ServicePointManager list.
+            // It is kept in a static field, and each new control replaces the one added before in
+            // the process-wide ServicePointManager list.
+            ServicePointManager.ServerCertificateValidationCallback -= c;
             c = (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => { return sslPolicyErrors == SslPolicyErrors.None; };
             // ServerCertificateValidationCallback is global to the AppDomain, so this affects
             // every HTTP request the host process makes, not just this control's downloads.
@@ -308,11 +309,12 @@ namespace DbWebQViewer
                 // Next open up InprocServer32
                 RegistryKey inprocServer32 = k.OpenSubKey("InprocServer32", true);
 
-                // And delete the CodeBase key, again not throwing if missing
-                inprocServer32.DeleteSubKey("CodeBase", false);
+                // And delete the CodeBase value, again not throwing if missing
+                inprocServer32.DeleteValue("CodeBase", false);
 
-                // Close the InprocServer32 key
+                // Close the InprocServer32 key and the CLSID key
                 inprocServer32.Close();
+                k.Close();
             }
         }
 

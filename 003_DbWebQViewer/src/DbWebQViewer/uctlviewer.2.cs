@@ -689,8 +689,10 @@ namespace DbWebQViewer
             }
             catch (System.Exception exp)
             {
-                // The field is reset so that the next PDF view tries to create the control again
-                // instead of using a half-built one.
+                // Layout resumes and the half-built control leaves the panel. The field is reset so
+                // that the next PDF view tries to create the control again.
+                this.ResumeLayout();
+                if (pdfBlobDisplay != null) this.splitContainer1.Panel1.Controls.Remove(pdfBlobDisplay);
                 pdfBlobDisplay = null;
                 MessageBox.Show(FormattedErrorMessage(exp), "View Document", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;

@@ -143,12 +143,13 @@ namespace QuaneRo
         {
             try
             {
-                // get the registry key
-                RegistryKey nextKey = Registry.CurrentUser.OpenSubKey(key, true);
-
-                // if main key exists, remove setting for current user
-                if (nextKey != null)
-                    nextKey.DeleteValue(name);
+                // get the registry key, closed again at the end of the block
+                using (RegistryKey nextKey = Registry.CurrentUser.OpenSubKey(key, true))
+                {
+                    // if main key exists, remove setting for current user
+                    if (nextKey != null)
+                        nextKey.DeleteValue(name);
+                }
 
                 return true;
             }
