@@ -8,8 +8,9 @@ using Xunit;
 public class ImageViewerTests
 {
     [Fact]
-    public void ShowsFirstPageOfTwoPageTiff()
+    public void ShowsFirstPageOfTwoPageTiffAndTheSecondAfterAPageChange()
     {
+        using (new ViewerHarness())
         using (var form = new Form())
         {
             var viewer = new uctlImageViewer();
@@ -19,6 +20,9 @@ public class ImageViewerTests
             Assert.True(viewer.LoadBitmapFromStream(TestData.Tiff(new Size(120, 80), new Size(60, 90))));
             Assert.Equal(2, viewer.PagesCount);
             Assert.Equal(new Size(120, 80), new Size(viewer.ImageWidth, viewer.ImageHeight));
+            viewer.PageIdx = 1;
+            Assert.True(viewer.RefreshImage());
+            Assert.Equal(new Size(60, 90), new Size(viewer.ImageWidth, viewer.ImageHeight));
         }
     }
 }

@@ -101,6 +101,9 @@ public class ViewerTests
             h.Click("tbbtnRotateRight");
             Assert.Equal(uctlImageViewer.RotationEnums.ROTATE_RIGHT, display.Rotation);
             Assert.Equal(Math.Min(client.Width / 550f, client.Height / 425f), scale(), 3);
+            // The view covers the client area at that scale.
+            float view = (int)typeof(uctlImageViewer).GetField("m_printervprtwidth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(display);
+            Assert.InRange(view, client.Width / scale() - 2, client.Width / scale() + 2);
             h.Click("tbbtnRotateLeft");
             Assert.Equal(fit, scale(), 3);
             // A region dragged in zoom mode fills the view.

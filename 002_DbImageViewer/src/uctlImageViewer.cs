@@ -413,6 +413,7 @@ namespace DbImageViewer
                 npagescount = 1;
             if (!bretval)
             {
+                if (objimage != null) objimage.Dispose();
                 MessageBox.Show(strerrmsg, "Open Image", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
             }
@@ -483,6 +484,7 @@ namespace DbImageViewer
                 npagescount = 1;
             if (!bretval)
             {
+                if (objimage != null) objimage.Dispose();
                 MessageBox.Show(strerrmsg, "Open Image", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
             }
@@ -638,22 +640,23 @@ namespace DbImageViewer
                 #region Display Page
                 if (m_updatefilerequest || m_updateimagerequest)
                 {
-                    if (m_image != null)
+                    if (m_image != null && m_updatefilerequest)
                     {
                         m_image.Dispose();
                         m_image = null;
                     }
                     // A file change restarts at the first page; a page change keeps m_pageidx and
-                    // reselects that frame.
+                    // reselects that frame of the loaded image, which may come from a stream.
+                    // Either way the bitmap shown so far is released.
                     if (m_updatefilerequest)
                     {
                         m_pageidx = 0;
                         m_pagescount = 0;
-                        if (m_bitmap1 != null)
-                        {
-                            m_bitmap1.Dispose();
-                            m_bitmap1 = null;
-                        }
+                    }
+                    if (m_bitmap1 != null)
+                    {
+                        m_bitmap1.Dispose();
+                        m_bitmap1 = null;
                     }
                     if (m_updatefilerequest)
                     {
@@ -665,7 +668,7 @@ namespace DbImageViewer
                             return false;
                         }
                     }
-                    if (m_multipage)
+                    if (m_multipage && m_image == null)
                     {
                         if (!TryCreateImage(m_filename, ref m_image, ref m_framedimensions, 
                             ref m_pagescount, ref strerrmsg))
@@ -755,6 +758,11 @@ namespace DbImageViewer
 
                 m_bitmap1.Dispose();
                 m_bitmap1 = null;
+                if (m_image != null)
+                {
+                    m_image.Dispose();
+                    m_image = null;
+                }
                 SetControlsVisibility(false);
                 m_viewingenabled=false;
                 m_filename = "";
@@ -1617,6 +1625,7 @@ namespace DbImageViewer
 
             DialogResult dialogResult = form.ShowDialog();
             value = textBox.Text;
+            form.Dispose();
             return dialogResult;
         }
         private void txtEntry_LostFocus(object sender, EventArgs e)
@@ -2132,30 +2141,32 @@ namespace DbImageViewer
             int bottom = objannot.Top+objannot.Height;
 			int pensize = Convert.ToInt32(2/m_fscale);
 			int grabberoffset = Convert.ToInt32(m_grabberoffset/m_fscale);
-			g.DrawRectangle(new Pen(Color.Black,pensize), 
+			Pen pen = new Pen(Color.Black,pensize);
+			g.DrawRectangle(pen, 
 				objannot.Left, objannot.Top, objannot.Width, objannot.Height);
-			g.FillRectangle(new SolidBrush(Color.Black), 
+			pen.Dispose();
+			g.FillRectangle(Brushes.Black, 
 				objannot.Left-grabberoffset, objannot.Top-grabberoffset, 
                 grabberoffset*2, grabberoffset*2);
-			g.FillRectangle(new SolidBrush(Color.Black), 
+			g.FillRectangle(Brushes.Black, 
 				objannot.Left-grabberoffset, bottom-grabberoffset, 
                 grabberoffset*2, grabberoffset*2);
-			g.FillRectangle(new SolidBrush(Color.Black), 
+			g.FillRectangle(Brushes.Black, 
 				right-grabberoffset, objannot.Top-grabberoffset, 
                 grabberoffset*2, grabberoffset*2);
-			g.FillRectangle(new SolidBrush(Color.Black), 
+			g.FillRectangle(Brushes.Black, 
 				right-grabberoffset, bottom-grabberoffset, 
                 grabberoffset*2, grabberoffset*2);
-			g.FillRectangle(new SolidBrush(Color.Black), 
+			g.FillRectangle(Brushes.Black, 
 				objannot.Left+objannot.Width/2-grabberoffset, objannot.Top-grabberoffset, 
                 grabberoffset*2, grabberoffset*2);
-			g.FillRectangle(new SolidBrush(Color.Black), 
+			g.FillRectangle(Brushes.Black, 
 				objannot.Left-grabberoffset, objannot.Top+objannot.Height/2-grabberoffset, 
                 grabberoffset*2, grabberoffset*2);
-			g.FillRectangle(new SolidBrush(Color.Black), 
+			g.FillRectangle(Brushes.Black, 
 				right-grabberoffset, objannot.Top+objannot.Height/2-grabberoffset, 
                 grabberoffset*2, grabberoffset*2);
-			g.FillRectangle(new SolidBrush(Color.Black), 
+			g.FillRectangle(Brushes.Black, 
 				objannot.Left+objannot.Width/2-grabberoffset, bottom-grabberoffset, 
                 grabberoffset*2, grabberoffset*2);
         }
@@ -2283,7 +2294,7 @@ namespace DbImageViewer
             Font objfont;
             float emSize = objannot.FontSize*pointsize;
             string fontname = "";
-            if (objannot.Name == "")
+            if (string.IsNullOrEmpty(objannot.FontName))
                 fontname = this.Font.Name;
             else
                 fontname = objannot.FontName;
@@ -2346,6 +2357,7 @@ namespace DbImageViewer
                     objfont,
                     new SolidBrush(objannot.ForeColor),
                     layoutRect);
+            objfont.Dispose();
 
 			// The border must be drawn after the restore, in the unturned image frame.
 			if (objgraphicsstate != null)		//!< If graphics state was saved
@@ -2507,8 +2519,7 @@ namespace DbImageViewer
         {
             m_printervprtleft = 0;		//!< Maximise printer viewport
             m_printervprttop = 0;
-            m_printervprtwidth = m_bitmap1.Width;
-            m_printervprtheight = m_bitmap1.Height;
+            printerbitmapextents(ref m_printervprtwidth, ref m_printervprtheight);
             m_printervprtright = m_printervprtleft +  m_printervprtwidth;
             m_printervprtbottom = m_printervprttop + m_printervprtheight;
         }
@@ -2669,11 +2680,15 @@ namespace DbImageViewer
             catch (Exception ex)
             {
                 strerrmsg = string.Format("Unable to interpret file compression!\n\r{0}", ex.ToString());
+                image.Dispose();
+                image = null;
                 return false;
             }
             if (pagescountx <= 0)
             {
                 strerrmsg = "Unable to deduce number of image pages";
+                image.Dispose();
+                image = null;
                 return false;
             }
             else
@@ -2709,11 +2724,15 @@ namespace DbImageViewer
             catch (Exception ex)
             {
                 strerrmsg = string.Format("Unable to interpret file compression!\n\r{0}", ex.ToString());
+                image.Dispose();
+                image = null;
                 return false;
             }
             if (pagescountx <= 0)
             {
                 strerrmsg = "Unable to deduce number of image pages";
+                image.Dispose();
+                image = null;
                 return false;
             }
             else
