@@ -39,4 +39,12 @@ public class CommonTests
                 Assert.Equal(new[] { Color.Black.ToArgb(), Color.White.ToArgb() }, new[] { bitonal.GetPixel(0, 0).ToArgb(), bitonal.GetPixel(1, 0).ToArgb() });
         }
     }
+
+    [Fact]
+    public void DocumentListFileThatCannotBeOpenedIsReportedAsAnError()
+    {
+        string err = "";
+        Assert.False(new V1DocumentList.DListBase().LoadPages("", ref err));
+        Assert.StartsWith("dl read. ", err);
+    }
 }
