@@ -334,42 +334,45 @@ namespace DbArchiveLib
         /// Maps a file-type name or extension to a type code, ignoring case. Bare names ("TIF") and
         /// dotted extensions (".tif") are both accepted, so a file's extension can be passed
         /// straight in. Anything not listed, including an empty string, gives BT_UNKNOWN (0). A
-        /// null name throws, because ToUpperInvariant is called on it.
+        /// null name throws, because ToUpper is called on it.
         /// </summary>
         public static int GetBLOBTypeFromString(string typeName)
         {
             // Order only matters if a name were listed twice, since the first match wins. "TEXT"
             // and "TXT" both give BT_TEXT, ".HTM" and ".HTML" both give BT_HTML, and ".JPEG" gives
             // BT_JPG. A bare "HTM" or "JPEG" without the dot is not accepted and gives BT_UNKNOWN.
-            if (typeName.ToUpperInvariant() == "PCL") return (int)BLOBTypes.BT_PCL;
-            else if (typeName.ToUpperInvariant() == "TIF") return (int)BLOBTypes.BT_TIF;
-            else if (typeName.ToUpperInvariant() == "DL") return (int)BLOBTypes.BT_DL;
-            else if (typeName.ToUpperInvariant() == "TEXT") return (int)BLOBTypes.BT_TEXT;
-            else if (typeName.ToUpperInvariant() == "TXT") return (int)BLOBTypes.BT_TEXT;
-            else if (typeName.ToUpperInvariant() == "FL") return (int)BLOBTypes.BT_FL;
-            else if (typeName.ToUpperInvariant() == "FAX") return (int)BLOBTypes.BT_FAX;
-            else if (typeName.ToUpperInvariant() == "PDF") return (int)BLOBTypes.BT_PDF;
-            else if (typeName.ToUpperInvariant() == "HTML") return (int)BLOBTypes.BT_HTML;
-            else if (typeName.ToUpperInvariant() == "XML") return (int)BLOBTypes.BT_XML;
-            else if (typeName.ToUpperInvariant() == "JPG") return (int)BLOBTypes.BT_JPG;
-            else if (typeName.ToUpperInvariant() == "JL") return (int)BLOBTypes.BT_JL;
-            else if (typeName.ToUpperInvariant() == "CPCL") return (int)BLOBTypes.BT_CPCL;
-            else if (typeName.ToUpperInvariant() == "CONTAINER") return (int)BT_CONTAINER;
-            else if (typeName.ToUpperInvariant() == ".PCL") return (int)BLOBTypes.BT_PCL;
-            else if (typeName.ToUpperInvariant() == ".TIF") return (int)BLOBTypes.BT_TIF;
-            else if (typeName.ToUpperInvariant() == ".DL") return (int)BLOBTypes.BT_DL;
-            else if (typeName.ToUpperInvariant() == ".TEXT") return (int)BLOBTypes.BT_TEXT;
-            else if (typeName.ToUpperInvariant() == ".TXT") return (int)BLOBTypes.BT_TEXT;
-            else if (typeName.ToUpperInvariant() == ".FL") return (int)BLOBTypes.BT_FL;
-            else if (typeName.ToUpperInvariant() == ".FAX") return (int)BLOBTypes.BT_FAX;
-            else if (typeName.ToUpperInvariant() == ".PDF") return (int)BLOBTypes.BT_PDF;
-            else if (typeName.ToUpperInvariant() == ".HTM") return (int)BLOBTypes.BT_HTML;
-            else if (typeName.ToUpperInvariant() == ".HTML") return (int)BLOBTypes.BT_HTML;
-            else if (typeName.ToUpperInvariant() == ".XML") return (int)BLOBTypes.BT_XML;
-            else if (typeName.ToUpperInvariant() == ".JPG") return (int)BLOBTypes.BT_JPG;
-            else if (typeName.ToUpperInvariant() == ".JPEG") return (int)BLOBTypes.BT_JPG;
-            else if (typeName.ToUpperInvariant() == ".JL") return (int)BLOBTypes.BT_JL;
-            else if (typeName.ToUpperInvariant() == ".CPCL") return (int)BLOBTypes.BT_CPCL;
+            // The name is first upper-cased without regard to culture, as under a Turkish one "i"
+            // would not become "I".
+            typeName = typeName.ToUpperInvariant();
+            if (typeName.ToUpper() == "PCL") return (int)BLOBTypes.BT_PCL;
+            else if (typeName.ToUpper() == "TIF") return (int)BLOBTypes.BT_TIF;
+            else if (typeName.ToUpper() == "DL") return (int)BLOBTypes.BT_DL;
+            else if (typeName.ToUpper() == "TEXT") return (int)BLOBTypes.BT_TEXT;
+            else if (typeName.ToUpper() == "TXT") return (int)BLOBTypes.BT_TEXT;
+            else if (typeName.ToUpper() == "FL") return (int)BLOBTypes.BT_FL;
+            else if (typeName.ToUpper() == "FAX") return (int)BLOBTypes.BT_FAX;
+            else if (typeName.ToUpper() == "PDF") return (int)BLOBTypes.BT_PDF;
+            else if (typeName.ToUpper() == "HTML") return (int)BLOBTypes.BT_HTML;
+            else if (typeName.ToUpper() == "XML") return (int)BLOBTypes.BT_XML;
+            else if (typeName.ToUpper() == "JPG") return (int)BLOBTypes.BT_JPG;
+            else if (typeName.ToUpper() == "JL") return (int)BLOBTypes.BT_JL;
+            else if (typeName.ToUpper() == "CPCL") return (int)BLOBTypes.BT_CPCL;
+            else if (typeName.ToUpper() == "CONTAINER") return (int)BT_CONTAINER;
+            else if (typeName.ToUpper() == ".PCL") return (int)BLOBTypes.BT_PCL;
+            else if (typeName.ToUpper() == ".TIF") return (int)BLOBTypes.BT_TIF;
+            else if (typeName.ToUpper() == ".DL") return (int)BLOBTypes.BT_DL;
+            else if (typeName.ToUpper() == ".TEXT") return (int)BLOBTypes.BT_TEXT;
+            else if (typeName.ToUpper() == ".TXT") return (int)BLOBTypes.BT_TEXT;
+            else if (typeName.ToUpper() == ".FL") return (int)BLOBTypes.BT_FL;
+            else if (typeName.ToUpper() == ".FAX") return (int)BLOBTypes.BT_FAX;
+            else if (typeName.ToUpper() == ".PDF") return (int)BLOBTypes.BT_PDF;
+            else if (typeName.ToUpper() == ".HTM") return (int)BLOBTypes.BT_HTML;
+            else if (typeName.ToUpper() == ".HTML") return (int)BLOBTypes.BT_HTML;
+            else if (typeName.ToUpper() == ".XML") return (int)BLOBTypes.BT_XML;
+            else if (typeName.ToUpper() == ".JPG") return (int)BLOBTypes.BT_JPG;
+            else if (typeName.ToUpper() == ".JPEG") return (int)BLOBTypes.BT_JPG;
+            else if (typeName.ToUpper() == ".JL") return (int)BLOBTypes.BT_JL;
+            else if (typeName.ToUpper() == ".CPCL") return (int)BLOBTypes.BT_CPCL;
             else return (int)BLOBTypes.BT_UNKNOWN;
         }
 
