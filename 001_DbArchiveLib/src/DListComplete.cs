@@ -21,13 +21,14 @@ namespace DbArchiveLib
         }
         private void UpdateFilenames()
         {
+            // A list given with no folder keeps its names relative, beside the list.
+            string prefix = (Folder == "") ? "" : Folder + "\\";
             foreach (Page objpage in Pages)
             {
-                // A list given with no folder keeps its names relative, beside the list.
                 if (objpage.FrontName != null)
-                    objpage.FrontFileName = (Folder == "" ? "" : Folder + "\\") + objpage.FrontName;
+                    objpage.FrontFileName = prefix + objpage.FrontName;
                 if (objpage.BackName != null)
-                    objpage.BackFileName = (Folder == "" ? "" : Folder + "\\") + objpage.BackName;
+                    objpage.BackFileName = prefix + objpage.BackName;
             }
         }
         /// <summary>
