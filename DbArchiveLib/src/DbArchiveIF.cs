@@ -334,7 +334,7 @@ namespace DbArchiveLib
         /// Maps a file-type name or extension to a type code, ignoring case. Bare names ("TIF") and
         /// dotted extensions (".tif") are both accepted, so a file's extension can be passed
         /// straight in. Anything not listed, including an empty string, gives BT_UNKNOWN (0). A
-        /// null name throws, because ToUpper is called on it.
+        /// null name throws, because ToUpperInvariant is called on it.
         /// </summary>
         public static int GetBLOBTypeFromString(string typeName)
         {
@@ -344,35 +344,35 @@ namespace DbArchiveLib
             // The name is first upper-cased without regard to culture, as under a Turkish one "i"
             // would not become "I".
             typeName = typeName.ToUpperInvariant();
-            if (typeName.ToUpper() == "PCL") return (int)BLOBTypes.BT_PCL;
-            else if (typeName.ToUpper() == "TIF") return (int)BLOBTypes.BT_TIF;
-            else if (typeName.ToUpper() == "DL") return (int)BLOBTypes.BT_DL;
-            else if (typeName.ToUpper() == "TEXT") return (int)BLOBTypes.BT_TEXT;
-            else if (typeName.ToUpper() == "TXT") return (int)BLOBTypes.BT_TEXT;
-            else if (typeName.ToUpper() == "FL") return (int)BLOBTypes.BT_FL;
-            else if (typeName.ToUpper() == "FAX") return (int)BLOBTypes.BT_FAX;
-            else if (typeName.ToUpper() == "PDF") return (int)BLOBTypes.BT_PDF;
-            else if (typeName.ToUpper() == "HTML") return (int)BLOBTypes.BT_HTML;
-            else if (typeName.ToUpper() == "XML") return (int)BLOBTypes.BT_XML;
-            else if (typeName.ToUpper() == "JPG") return (int)BLOBTypes.BT_JPG;
-            else if (typeName.ToUpper() == "JL") return (int)BLOBTypes.BT_JL;
-            else if (typeName.ToUpper() == "CPCL") return (int)BLOBTypes.BT_CPCL;
-            else if (typeName.ToUpper() == "CONTAINER") return (int)BT_CONTAINER;
-            else if (typeName.ToUpper() == ".PCL") return (int)BLOBTypes.BT_PCL;
-            else if (typeName.ToUpper() == ".TIF") return (int)BLOBTypes.BT_TIF;
-            else if (typeName.ToUpper() == ".DL") return (int)BLOBTypes.BT_DL;
-            else if (typeName.ToUpper() == ".TEXT") return (int)BLOBTypes.BT_TEXT;
-            else if (typeName.ToUpper() == ".TXT") return (int)BLOBTypes.BT_TEXT;
-            else if (typeName.ToUpper() == ".FL") return (int)BLOBTypes.BT_FL;
-            else if (typeName.ToUpper() == ".FAX") return (int)BLOBTypes.BT_FAX;
-            else if (typeName.ToUpper() == ".PDF") return (int)BLOBTypes.BT_PDF;
-            else if (typeName.ToUpper() == ".HTM") return (int)BLOBTypes.BT_HTML;
-            else if (typeName.ToUpper() == ".HTML") return (int)BLOBTypes.BT_HTML;
-            else if (typeName.ToUpper() == ".XML") return (int)BLOBTypes.BT_XML;
-            else if (typeName.ToUpper() == ".JPG") return (int)BLOBTypes.BT_JPG;
-            else if (typeName.ToUpper() == ".JPEG") return (int)BLOBTypes.BT_JPG;
-            else if (typeName.ToUpper() == ".JL") return (int)BLOBTypes.BT_JL;
-            else if (typeName.ToUpper() == ".CPCL") return (int)BLOBTypes.BT_CPCL;
+            if (typeName == "PCL") return (int)BLOBTypes.BT_PCL;
+            else if (typeName == "TIF") return (int)BLOBTypes.BT_TIF;
+            else if (typeName == "DL") return (int)BLOBTypes.BT_DL;
+            else if (typeName == "TEXT") return (int)BLOBTypes.BT_TEXT;
+            else if (typeName == "TXT") return (int)BLOBTypes.BT_TEXT;
+            else if (typeName == "FL") return (int)BLOBTypes.BT_FL;
+            else if (typeName == "FAX") return (int)BLOBTypes.BT_FAX;
+            else if (typeName == "PDF") return (int)BLOBTypes.BT_PDF;
+            else if (typeName == "HTML") return (int)BLOBTypes.BT_HTML;
+            else if (typeName == "XML") return (int)BLOBTypes.BT_XML;
+            else if (typeName == "JPG") return (int)BLOBTypes.BT_JPG;
+            else if (typeName == "JL") return (int)BLOBTypes.BT_JL;
+            else if (typeName == "CPCL") return (int)BLOBTypes.BT_CPCL;
+            else if (typeName == "CONTAINER") return (int)BT_CONTAINER;
+            else if (typeName == ".PCL") return (int)BLOBTypes.BT_PCL;
+            else if (typeName == ".TIF") return (int)BLOBTypes.BT_TIF;
+            else if (typeName == ".DL") return (int)BLOBTypes.BT_DL;
+            else if (typeName == ".TEXT") return (int)BLOBTypes.BT_TEXT;
+            else if (typeName == ".TXT") return (int)BLOBTypes.BT_TEXT;
+            else if (typeName == ".FL") return (int)BLOBTypes.BT_FL;
+            else if (typeName == ".FAX") return (int)BLOBTypes.BT_FAX;
+            else if (typeName == ".PDF") return (int)BLOBTypes.BT_PDF;
+            else if (typeName == ".HTM") return (int)BLOBTypes.BT_HTML;
+            else if (typeName == ".HTML") return (int)BLOBTypes.BT_HTML;
+            else if (typeName == ".XML") return (int)BLOBTypes.BT_XML;
+            else if (typeName == ".JPG") return (int)BLOBTypes.BT_JPG;
+            else if (typeName == ".JPEG") return (int)BLOBTypes.BT_JPG;
+            else if (typeName == ".JL") return (int)BLOBTypes.BT_JL;
+            else if (typeName == ".CPCL") return (int)BLOBTypes.BT_CPCL;
             else return (int)BLOBTypes.BT_UNKNOWN;
         }
 

@@ -44,7 +44,7 @@ namespace DbArchiveLib
             string cachefolderpath = Path.GetTempPath() + "DbQuery";
             string[] dirs;
             string filename = "";
-            int dot;
+            int separator;
             string blobname;
 
             try
@@ -53,10 +53,10 @@ namespace DbArchiveLib
 
                 foreach (string file in dirs)
                 {
-                    dot = file.LastIndexOf(Path.DirectorySeparatorChar);
-                    if (dot > 0)
+                    separator = file.LastIndexOf(Path.DirectorySeparatorChar);
+                    if (separator > 0)
                     {
-                        filename = file.Substring(dot + 1, file.Length - (dot + 1));
+                        filename = file.Substring(separator + 1, file.Length - (separator + 1));
                         if (filename.Length > 1)
                         {
                             blobname = filename.Substring(1, filename.Length - 1);

@@ -533,7 +533,6 @@ namespace DbArchiveLib
                     // in the same list.
                     if (tagoptions.ContainsKey(tag.Name))
                     {
-                        List<string> o = tagoptions[tag.Name];
                         tagoptions[tag.Name].Add(sv);
                     }
                     else
@@ -984,7 +983,6 @@ namespace DbArchiveLib
             ret = DbArchiveIF.UniversalAddCompoundDocument(m_connection, strtagfilename, s, "", blobtype, strsource, ref pageid);
             if (ret != 0)
             {
-                string m1 = "DbArchive document deposit has failed, error " + ret;
                 m_lasterrormessage = "Unable to successfully archive document\nContact system administrator to resolve deposit failure\nDbArchive returned error code " + ret;
                 LogDbDeposit.Write(m_lasterrormessage, 21, 2);
             }
