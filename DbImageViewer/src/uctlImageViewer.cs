@@ -2672,10 +2672,10 @@ namespace DbImageViewer
                 strerrmsg = string.Format("Unable to interpret file compression!\n\r{0}", ex.ToString());
             }
 
-            int pagescountx = 0;
+            int framecount = 0;
             try
             {
-                pagescountx = image.GetFrameCount(framedimensions);
+                framecount = image.GetFrameCount(framedimensions);
             }
             catch (Exception ex)
             {
@@ -2684,7 +2684,7 @@ namespace DbImageViewer
                 image = null;
                 return false;
             }
-            if (pagescountx <= 0)
+            if (framecount <= 0)
             {
                 strerrmsg = "Unable to deduce number of image pages";
                 image.Dispose();
@@ -2692,7 +2692,7 @@ namespace DbImageViewer
                 return false;
             }
             else
-                pagescount = pagescountx;
+                pagescount = framecount;
             return true;
         }
         bool TryCreateImage(string filename, ref Image image, ref FrameDimension framedimensions, 
@@ -2716,10 +2716,10 @@ namespace DbImageViewer
             {
                 strerrmsg = string.Format("Unable to interpret file compression!\n\r{0}", ex.ToString());
             }
-            int pagescountx = 0;
+            int framecount = 0;
             try
             {
-                pagescountx = image.GetFrameCount(framedimensions);
+                framecount = image.GetFrameCount(framedimensions);
             }
             catch (Exception ex)
             {
@@ -2728,7 +2728,7 @@ namespace DbImageViewer
                 image = null;
                 return false;
             }
-            if (pagescountx <= 0)
+            if (framecount <= 0)
             {
                 strerrmsg = "Unable to deduce number of image pages";
                 image.Dispose();
@@ -2736,7 +2736,7 @@ namespace DbImageViewer
                 return false;
             }
             else
-                pagescount = pagescountx;
+                pagescount = framecount;
             return true;
         }
 
