@@ -398,7 +398,7 @@ namespace DbWebQViewer
 				DisplayGraphicalAnnotations(m_pagepos);
 				FixSizeDbViewer1();
 				FixSizeDbViewer2();
-				RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\ElviRa\\DbWebQ\\Settings", "ViewDuplex", (object)tbbtnViewDuplex.Checked.ToString());
+				RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\ElviRa\\DbWebQ\\Settings", "ViewDuplex", tbbtnViewDuplex.Checked.ToString());
 				SetAnnotationMode();
 				FitWidthToNavigated();
 			}
@@ -423,7 +423,7 @@ namespace DbWebQViewer
 			private void mnuitAnnotExport_Click(object sender, EventArgs e)
 			{
 				string filename = FileHandler.GetTempFileName("annots", ".txt", "DbWebQ\\" + m_blobvalue);
-				int ndex = 1;
+				int nindex = 1;
 				string strout = "";
 				string strline;
 
@@ -434,9 +434,9 @@ namespace DbWebQViewer
 					if (objdocannot.IsDeleted == false)
 					{
 						// Fields are quoted, and quotes inside the note text are doubled.
-						strline = ndex + ",\"" + ((Annotation)objdocannot.GraphicalData).Date + "\",\"" + ((Annotation)objdocannot.GraphicalData).Time + "\",\"" + ((Annotation)objdocannot.GraphicalData).UserData + "\",\"" + ((Annotation)objdocannot.GraphicalData).Text.Replace("\"", "\"\"") + "\"";
+						strline = nindex + ",\"" + ((Annotation)objdocannot.GraphicalData).Date + "\",\"" + ((Annotation)objdocannot.GraphicalData).Time + "\",\"" + ((Annotation)objdocannot.GraphicalData).UserData + "\",\"" + ((Annotation)objdocannot.GraphicalData).Text.Replace("\"", "\"\"") + "\"";
 						strout += (strline + "\r\n");
-						ndex++;
+						nindex++;
 					}
 				}
 
@@ -722,7 +722,7 @@ namespace DbWebQViewer
 				if (options.OKClicked)
 				{
 					m_gbPrintAnnotations = options.AnnotationsPrint;
-					RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\ElviRa\\DbWebQ\\Settings", "PrintAnnotations", (object)m_gbPrintAnnotations.ToString());
+					RegEdit.SaveSetting("HKEY_CURRENT_USER\\SOFTWARE\\ElviRa\\DbWebQ\\Settings", "PrintAnnotations", m_gbPrintAnnotations.ToString());
 				}
 
 				options.Dispose();

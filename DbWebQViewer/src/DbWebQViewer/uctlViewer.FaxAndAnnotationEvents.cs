@@ -460,7 +460,7 @@ namespace DbWebQViewer
             // Attachments are downloaded before the type check; a failed download stops the fax
             // for every type.
             downloaded = this.DownloadFaxAttachments(selectedonly);
-            if (this.m_blobtype != 3)
+            if (this.m_blobtype != DbArchiveIF.TEXT)
             {
                 // This conversion runs even when the download failed, before that failure is
                 // checked.
@@ -480,8 +480,8 @@ namespace DbWebQViewer
             }
             // The path of the fax program comes from a per-user registry setting. When it is
             // empty, no request file is written.
-            string dllTag = QuaneRo.RegEdit.GetSetting("HKEY_CURRENT_USER\\SOFTWARE\\VB and VBA Program Settings\\dbclient\\general", "fax_executable_path", "");
-            if (string.IsNullOrEmpty(dllTag))
+            string faxexecutable = QuaneRo.RegEdit.GetSetting("HKEY_CURRENT_USER\\SOFTWARE\\VB and VBA Program Settings\\dbclient\\general", "fax_executable_path", "");
+            if (string.IsNullOrEmpty(faxexecutable))
             {
                 MessageBox.Show("Cannot find faxing application. Unable to send fax.", "Fax", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
@@ -498,11 +498,11 @@ namespace DbWebQViewer
             // quoted so that paths containing spaces arrive as a single argument.
             if (this.m_dbinisettings.OldFaxClient)
             {
-                this.TryShellFaxProcess("Fax Document", dllTag, "RQ:" + filename, folder);
+                this.TryShellFaxProcess("Fax Document", faxexecutable, "RQ:" + filename, folder);
             }
             else
             {
-                this.TryShellFaxProcess("Fax Document", dllTag, "\"RQ:" + filename + "\"", folder);
+                this.TryShellFaxProcess("Fax Document", faxexecutable, "\"RQ:" + filename + "\"", folder);
             }
         }
 
@@ -779,7 +779,7 @@ namespace DbWebQViewer
 
         private void SetAnnotationToolbarButtons()
         {
-            if (this.m_blobtype == 3)
+            if (this.m_blobtype == DbArchiveIF.TEXT)
             {
                 this.SetAnnotationToolbarButtonsTextViewer();
             }

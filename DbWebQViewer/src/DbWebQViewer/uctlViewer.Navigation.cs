@@ -576,7 +576,7 @@ namespace DbWebQViewer
       //******************************************************
 
       int intnumsides = m_numsides;
-      bool fbenmode = true;
+      bool bpenmode = true;
       bool bnenmode = true;
 
       bool bfenmode = true;
@@ -584,7 +584,7 @@ namespace DbWebQViewer
 
       if (FirstViewableEntity())
       {
-        fbenmode = false;
+        bpenmode = false;
         bfenmode = false;
       }
 
@@ -594,7 +594,7 @@ namespace DbWebQViewer
         blenmode = false;
       }
 
-      this.tbbtnPrevious.Enabled = fbenmode;
+      this.tbbtnPrevious.Enabled = bpenmode;
       this.tbbtnNext.Enabled = bnenmode;
 
       this.tbbtnFirst.Enabled = bfenmode;
@@ -643,13 +643,13 @@ namespace DbWebQViewer
         this.wbBlobDisplay1 = null;
       }
       
-      if ((object)this.dbBlobDisplay1 != null)
+      if (this.dbBlobDisplay1 != null)
       {
         this.splitContainer1.Panel1.Controls.Remove(this.dbBlobDisplay1);
         this.dbBlobDisplay1 = null;
       }
 
-      if ((object)this.dbBlobDisplay2 != null)
+      if (this.dbBlobDisplay2 != null)
       {
         this.splitContainer1.Panel1.Controls.Remove(this.dbBlobDisplay2);
         this.dbBlobDisplay2 = null;
@@ -714,7 +714,7 @@ namespace DbWebQViewer
 
     private void tbbtnFitPage_Click(object sender, System.EventArgs e)
     {
-      if ((object)this.dbBlobDisplay1 != null)
+      if (this.dbBlobDisplay1 != null)
       {
         // Setting the preserve flag keeps this fit mode when the user navigates. The same applies
         // to every zoom and rotate handler below, for each viewer that exists.
@@ -722,7 +722,7 @@ namespace DbWebQViewer
         this.dbBlobDisplay1.FitPage = true;
         this.dbBlobDisplay1.RefreshImage();
       }
-      if ((object)this.dbBlobDisplay2 != null)
+      if (this.dbBlobDisplay2 != null)
       {
         m_v2preservezoom = true;
         this.dbBlobDisplay2.FitPage = true;
@@ -732,12 +732,12 @@ namespace DbWebQViewer
 
     private void tbbtnFitWidth_Click(object sender, System.EventArgs e)
     {
-      if ((object)this.dbBlobDisplay1 != null)
+      if (this.dbBlobDisplay1 != null)
       {
         m_v1preservezoom = true;
         this.dbBlobDisplay1.FitToWidth();
       }
-      if ((object)this.dbBlobDisplay2 != null)
+      if (this.dbBlobDisplay2 != null)
       {
         m_v2preservezoom = true;
         this.dbBlobDisplay2.FitToWidth();
@@ -746,12 +746,12 @@ namespace DbWebQViewer
 
     private void tbbtnZoom100_Click(object sender, System.EventArgs e)
     {
-      if ((object)this.dbBlobDisplay1 != null)
+      if (this.dbBlobDisplay1 != null)
       {
         m_v1preservezoom = true;
         this.dbBlobDisplay1.ActualSize();
       }
-      if ((object)this.dbBlobDisplay2 != null)
+      if (this.dbBlobDisplay2 != null)
       {
         m_v2preservezoom = true;
         this.dbBlobDisplay2.ActualSize();
@@ -760,14 +760,14 @@ namespace DbWebQViewer
 
     private void tbbtnZoomOut_Click(object sender, System.EventArgs e)
     {
-      if ((object)this.dbBlobDisplay1 != null)
+      if (this.dbBlobDisplay1 != null)
       {
         m_v1preservezoom = true;
         // Zoom out and zoom in are reciprocal, since 0.8 × 1.25 = 1.0. One click each way returns
         // to the previous scale.
         this.dbBlobDisplay1.ZoomBy (0.8f);
       }
-      if ((object)this.dbBlobDisplay2 != null)
+      if (this.dbBlobDisplay2 != null)
       {
         m_v2preservezoom = true;
         this.dbBlobDisplay2.ZoomBy (0.8f);
@@ -776,12 +776,12 @@ namespace DbWebQViewer
 
     private void tbbtnZoomIn_Click(object sender, System.EventArgs e)
     {
-      if ((object)this.dbBlobDisplay1 != null)
+      if (this.dbBlobDisplay1 != null)
       {
         m_v1preservezoom = true;
         this.dbBlobDisplay1.ZoomBy (1.25f);
       }
-      if ((object)this.dbBlobDisplay2 != null)
+      if (this.dbBlobDisplay2 != null)
       {
         m_v2preservezoom = true;
         this.dbBlobDisplay2.ZoomBy (1.25f);
@@ -790,12 +790,12 @@ namespace DbWebQViewer
 
     private void tbbtnRotateLeft_Click(object sender, System.EventArgs e)
     {
-      if ((object)this.dbBlobDisplay1 != null)
+      if (this.dbBlobDisplay1 != null)
       {
         m_v1preservezoom = true;
         this.dbBlobDisplay1.Rotate(false);
       }
-      if ((object)this.dbBlobDisplay2 != null)
+      if (this.dbBlobDisplay2 != null)
       {
         m_v2preservezoom = true;
         this.dbBlobDisplay2.Rotate(false);
@@ -804,12 +804,12 @@ namespace DbWebQViewer
 
     private void tbbtnRotateRight_Click(object sender, System.EventArgs e)
     {
-      if ((object)this.dbBlobDisplay1 != null)
+      if (this.dbBlobDisplay1 != null)
       {
         m_v1preservezoom = true;
         this.dbBlobDisplay1.Rotate(true);
       }
-      if ((object)this.dbBlobDisplay2 != null)
+      if (this.dbBlobDisplay2 != null)
       {
         m_v2preservezoom = true;
         this.dbBlobDisplay2.Rotate(true);
@@ -923,7 +923,7 @@ namespace DbWebQViewer
       {
         // In duplex view the end is reached by page object rather than side number. The last Page
         // entry is last whichever of its sides m_pagepos points at.
-        if ((object)page1 == (object)m_pages.Pages[m_pages.Pages.Count - 1])
+        if (page1 == m_pages.Pages[m_pages.Pages.Count - 1])
           return true;
       }
       else
@@ -958,7 +958,7 @@ namespace DbWebQViewer
       {
         // In duplex view this compares against the first Page entry, so a position on its back
         // side still counts as first.
-        if ((object)page1 == (object)m_pages.Pages[0])
+        if (page1 == m_pages.Pages[0])
           return true;
       }
       else
@@ -1102,8 +1102,8 @@ namespace DbWebQViewer
     private void FitWidthToNavigated()
     {
       if (m_dbinisettings.ViewOpenMode.ToUpper() != "FITWIDTH") return;
-      if ((object)this.dbBlobDisplay1 != null && !m_v1preservezoom) this.dbBlobDisplay1.FitToWidth();
-      if ((object)this.dbBlobDisplay2 != null && this.dbBlobDisplay2.Visible && !m_v2preservezoom) this.dbBlobDisplay2.FitToWidth();
+      if (this.dbBlobDisplay1 != null && !m_v1preservezoom) this.dbBlobDisplay1.FitToWidth();
+      if (this.dbBlobDisplay2 != null && this.dbBlobDisplay2.Visible && !m_v2preservezoom) this.dbBlobDisplay2.FitToWidth();
     }
 
     private void tbbtnPrevious_Click(object sender, System.EventArgs e)
@@ -1379,7 +1379,7 @@ namespace DbWebQViewer
       // No return
       //******************************************************
 
-      if (m_blobtype == 3)
+      if (m_blobtype == DbArchiveIF.TEXT)
             PrintClientText ();
       else  PrintClientImage (true);
     }

@@ -479,7 +479,7 @@ namespace DbWebQViewer
         private bool IsJPEG()
         {
             // Blob type 257, with or without the container flag, and blob type 11 count as JPEG.
-            if ( (m_blobtype == 257) || (m_blobtype == (int)(257u | DbArchiveIF.BT_CONTAINER)) || (m_blobtype == 11))
+            if ( (m_blobtype == DbArchiveIF.TJPEG) || (m_blobtype == (int)(257u | DbArchiveIF.BT_CONTAINER)) || (m_blobtype == DbArchiveIF.JPEG))
                 return true;
             return false;
         }
@@ -489,7 +489,7 @@ namespace DbWebQViewer
         /// </summary>
         private bool EmailImageJoinEnabled()
         {
-            if (m_blobtype == 3)
+            if (m_blobtype == DbArchiveIF.TEXT)
                 return false;
             else if (m_dbinisettings.EmailToPDF)//if we want to email in pdf format no need to join as will file a pdf message for each attached file
                 return false;
@@ -738,7 +738,7 @@ namespace DbWebQViewer
             string strmsg = "";
             string url = "";
             string emailextn = "";
-            if (m_blobtype == 3)
+            if (m_blobtype == DbArchiveIF.TEXT)
                 emailextn = ".txt";
             else
             {
@@ -786,7 +786,7 @@ namespace DbWebQViewer
 
             // The PDF path ignores bselectedonly and always sends the whole document. Text
             // documents are never converted to PDF.
-            if (m_dbinisettings.EmailToPDF && m_blobtype != 3)
+            if (m_dbinisettings.EmailToPDF && m_blobtype != DbArchiveIF.TEXT)
                 res = DownloadAllEmailAttachsToPDF();
             else
             {
@@ -905,7 +905,7 @@ namespace DbWebQViewer
             string strmsg = "";
             string url = "";
             string faxextn = "";
-            if (m_blobtype == 3)
+            if (m_blobtype == DbArchiveIF.TEXT)
                 faxextn = ".txt";
             else
                 faxextn = ".tif";
@@ -921,7 +921,7 @@ namespace DbWebQViewer
             Stream HTTPStream = null;
             StreamReader HTTPStreamReader = null;
 
-            if (m_blobtype == 3)
+            if (m_blobtype == DbArchiveIF.TEXT)
             {
                 url = m_dbwebqhosturl + m_dbwebqurl + "?" + m_dbqcmdname + "=" + "GETBLOBCACHE" + 
                     "&" + m_sidname + "=" + m_sidvalue +

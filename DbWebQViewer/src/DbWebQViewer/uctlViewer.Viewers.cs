@@ -173,7 +173,7 @@ namespace DbWebQViewer
         private void LoadPrintButton()
         {
             if (tbbtnPrint != null || tbbtnPrintSplit != null) return;
-            if (m_dbinisettings.PrintImageType.ToUpper() == "SERVER" || m_blobtype == 3)
+            if (m_dbinisettings.PrintImageType.ToUpper() == "SERVER" || m_blobtype == DbArchiveLib.DbArchiveIF.TEXT)
                 tbbtnPrint = (ToolStripButton)AddToolbarButton(new ToolStripButton(), "Print", 4, delegate { PrintDocument(); });
             else
             {
@@ -216,7 +216,7 @@ namespace DbWebQViewer
         /// </summary>
         private bool GraphicalAnnotationsMode()
         {
-            if (m_blobtype == 3)
+            if (m_blobtype == DbArchiveLib.DbArchiveIF.TEXT)
                 return false;
             else
                 return m_dbinisettings.AnnotationsGraphical;

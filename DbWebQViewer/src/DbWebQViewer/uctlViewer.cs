@@ -533,7 +533,7 @@ namespace DbWebQViewer
             m_printhandler.PrintRefs.Clear();
             foreach (Document currentDoc in m_documents)
             {
-                int sides = (currentDoc.BlobType == 3) ? 1 : currentDoc.TotalSides;
+                int sides = (currentDoc.BlobType == DbArchiveIF.TEXT) ? 1 : currentDoc.TotalSides;
                 for (int j = 0; j < sides; j++)
                 {
                     string printref = m_dbwebqhosturl + m_dbwebqurl + "?" + m_dbqcmdname + "=GETBLOBCACHE&"
@@ -541,7 +541,7 @@ namespace DbWebQViewer
                         + m_blobname + "=" + currentDoc.BlobValue + "&"
                         + m_blobtypename + "=" + currentDoc.BlobType + "&"
                         + "PAGEIDX=" + (j + 1).ToString();
-                    m_printhandler.AddURLRef(printref, (int)((currentDoc.BlobType == 3) ? DbPrintType.TEXT : DbPrintType.MULTIPAGETIFF));
+                    m_printhandler.AddURLRef(printref, (int)((currentDoc.BlobType == DbArchiveIF.TEXT) ? DbPrintType.TEXT : DbPrintType.MULTIPAGETIFF));
                 }
             }
             m_printhandler.Print();
@@ -566,7 +566,7 @@ namespace DbWebQViewer
 
             foreach (Document currentDoc in m_documents)
             {
-                if (currentDoc.BlobType == 3)
+                if (currentDoc.BlobType == DbArchiveIF.TEXT)
                 {
                     // This blob type is fetched once from the cache as a single text file, with
                     // PAGEIDX fixed at 1. It lands in imgraw, which is never joined, so the file
@@ -740,14 +740,14 @@ namespace DbWebQViewer
                 // is OR-ed into the base value, so a container variant must be listed separately
                 // to match.
                 if (blobtype == 1
-                    || blobtype == 255
-                    || blobtype == (int)(255u | DbArchiveIF.BT_CONTAINER)
+                    || blobtype == DbArchiveIF.TIFF
+                    || blobtype == DbArchiveIF.CTIFF
                     || blobtype == 2
-                    || blobtype == 11
+                    || blobtype == DbArchiveIF.JPEG
                     || blobtype == 4
-                    || blobtype == 257
+                    || blobtype == DbArchiveIF.TJPEG
                     || blobtype == (int)(257u | DbArchiveIF.BT_CONTAINER)
-                    || blobtype == 256
+                    || blobtype == DbArchiveIF.TTIFF
                     || blobtype == (int)(256u | DbArchiveIF.BT_CONTAINER))
                 {
                     return true;
@@ -827,7 +827,7 @@ namespace DbWebQViewer
                         ext = currentDoc.Extension;
                     else
                     {
-                        if (currentDoc.BlobType == 257 || currentDoc.BlobType == 11 || currentDoc.BlobType == (int)(257u | DbArchiveIF.BT_CONTAINER))
+                        if (currentDoc.BlobType == DbArchiveIF.TJPEG || currentDoc.BlobType == DbArchiveIF.JPEG || currentDoc.BlobType == (int)(257u | DbArchiveIF.BT_CONTAINER))
                             ext = ".jpg";
                         else
                             ext = ".tif";
@@ -882,11 +882,11 @@ namespace DbWebQViewer
                 if (m_dbinisettings.EmailToPDF == false)
                 {
                     if (currentDoc.BlobType == 1
-                        || currentDoc.BlobType == 255
-                        || currentDoc.BlobType == (int)(255u | DbArchiveIF.BT_CONTAINER)
+                        || currentDoc.BlobType == DbArchiveIF.TIFF
+                        || currentDoc.BlobType == DbArchiveIF.CTIFF
                         || currentDoc.BlobType == 2
                         || currentDoc.BlobType == 4
-                        || currentDoc.BlobType == 256
+                        || currentDoc.BlobType == DbArchiveIF.TTIFF
                         || currentDoc.BlobType == (int)(256u | DbArchiveIF.BT_CONTAINER))
                     {
                         // The joined output is named after BlobValue, which gives one combined
