@@ -164,10 +164,10 @@ namespace DbPrint
         {
             // If several entries share an index, the first one added wins. Null makes the caller
             // fall back to its defaults.
-            List<ExtraData> dummy = m_extrainfo.FindAll(test => test.QueueIndex == index);
+            List<ExtraData> matches = m_extrainfo.FindAll(test => test.QueueIndex == index);
 
-            if (dummy.Count == 0) return null;
-            else return dummy[0];
+            if (matches.Count == 0) return null;
+            else return matches[0];
         }
 
         //C#
@@ -192,12 +192,12 @@ namespace DbPrint
             {
                 culture = CultureInfo.CreateSpecificCulture("");
             }
-            string dummy = now.ToString("dd/MM/yyyy HH:mm:ss", culture);
+            string timestamp = now.ToString("dd/MM/yyyy HH:mm:ss", culture);
 
             // Write errors are ignored so logging can never interrupt printing.
             try
             {
-                File.AppendAllText(filename, dummy + " " + message + "\r\n");
+                File.AppendAllText(filename, timestamp + " " + message + "\r\n");
             }
             catch (Exception)
             {
@@ -548,12 +548,12 @@ namespace DbPrint
 
             int linelength = MaxChars(objfont, e, rectmargins);
 
-            ArrayList dummy;
+            ArrayList wrapped;
 
             while ((line = streamreader.ReadLine()) != null)
             {
-                dummy = WordWrap(line, linelength);
-                if (dummy != null) m_readlines.AddRange(dummy);
+                wrapped = WordWrap(line, linelength);
+                if (wrapped != null) m_readlines.AddRange(wrapped);
             }
         }
 
@@ -651,14 +651,14 @@ namespace DbPrint
                     // Splits on \n only; WordWrap removes any \r left in a line.
                     string[] strlinearray = strline.Split(new char[1] { '\n' });
 
-                    ArrayList dummy;
+                    ArrayList wrapped;
 
                     for (int i = 0; i < strlinearray.Length; i++)
                     {
                         // An empty trim array trims all trailing whitespace.
                         string line = strlinearray[i].TrimEnd(new char[0]);
-                        dummy = WordWrap(line, linelength);
-                        if (dummy != null) m_readlines.AddRange(dummy);
+                        wrapped = WordWrap(line, linelength);
+                        if (wrapped != null) m_readlines.AddRange(wrapped);
                     }
                 }
 

@@ -60,7 +60,7 @@ namespace DbWebQViewer
             // is not checked.
             if ( String.IsNullOrEmpty(txtTo.Text) )
             {
-                DialogResult dummy = MessageBox.Show("Missing contact", "DbWebQ Client", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("Missing contact", "DbWebQ Client", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 TrytxtToActive();
             }
             else

@@ -464,7 +464,7 @@ namespace DbWebQViewer
             {
                 // This conversion runs even when the download failed, before that failure is
                 // checked.
-                this.CovertBLOBToDisplayFormat();
+                this.ConvertBLOBToDisplayFormat();
                 if (!downloaded)
                 {
                     return;

@@ -278,10 +278,10 @@ namespace DbWebQViewer
     /// Used when no document list is available. It builds one front-only Page per side, numbered
     /// 1..n with zero rotation, and appends them to any pages already in m_pages.
     /// </summary>
-    private bool LoadBLOBStuctureDirect ()
+    private bool LoadBLOBStructureDirect ()
     {
       //******************************************************
-      // Method : LoadBLOBStuctureDirect
+      // Method : LoadBLOBStructureDirect
       // Purpose : Creates respective structure for sides
       // Parameters: 
       //			     Nothing input
@@ -479,10 +479,10 @@ namespace DbWebQViewer
     /// Requests the document list with GETDL for the current blob. The server response must be a
     /// single-line stream, because line boundaries cannot otherwise be recovered.
     /// </summary>
-    private bool LoadBLOBStuctureFromDL ()
+    private bool LoadBLOBStructureFromDL ()
     {
       //******************************************************
-      // Method : LoadBLOBStuctureFromDL
+      // Method : LoadBLOBStructureFromDL
       // Purpose : Loads document structure from Document List
       //				First determine if the URL is valid, if so generate pages
       // Parameters: 
@@ -660,11 +660,11 @@ namespace DbWebQViewer
     /// Sends GETBLOBCONVERT for the current side only to trigger conversion on the server. The
     /// response and any error are discarded.
     /// </summary>
-    private void CovertBLOBToDisplayFormat ()
+    private void ConvertBLOBToDisplayFormat ()
     {
       
       //******************************************************
-      // Method : CovertBLOBToDisplayFormat
+      // Method : ConvertBLOBToDisplayFormat
       // Purpose : Initiates conversion of blob to display format
       //				by setting destination to nowhere
       // Parameters: 

@@ -384,9 +384,9 @@ namespace DbWebQViewer
         {
             bool bRet = false;
             if (DbArchiveLib.Common.BLOBIsContainer(m_blobtype) == false)
-                bRet = LoadBLOBStuctureDirect();
+                bRet = LoadBLOBStructureDirect();
             else
-                bRet = LoadBLOBStuctureFromDL();
+                bRet = LoadBLOBStructureFromDL();
             return bRet;
         }
         
