@@ -110,7 +110,7 @@ namespace DbWebQCommon
                     return;
                 }
 
-                ImageCodecInfo info = getCodecForstring("image/tiff");
+                ImageCodecInfo info = GetCodecForMimeType("image/tiff");
 
                 if (info == null)
                 {
@@ -404,7 +404,7 @@ namespace DbWebQCommon
         /// </summary>
         private void SaveTIFF(Bitmap bmp, string outfile, EncoderValue tiffcompression)
         {
-            ImageCodecInfo info = getCodecForstring("image/tiff");
+            ImageCodecInfo info = GetCodecForMimeType("image/tiff");
 
             if (info == null)
             {
@@ -437,7 +437,7 @@ namespace DbWebQCommon
         /// </summary>
         private void SaveJPEG(Bitmap bmp, string outfile, int quality)
         {
-            ImageCodecInfo info = getCodecForstring("image/jpeg");
+            ImageCodecInfo info = GetCodecForMimeType("image/jpeg");
 
             if (info == null)
             {
@@ -489,14 +489,12 @@ namespace DbWebQCommon
         /// Looks up an installed encoder by MIME type, ignoring case; returns null when none
         /// matches.
         /// </summary>
-        private ImageCodecInfo getCodecForstring(string type)
+        private ImageCodecInfo GetCodecForMimeType(string type)
         {
             ImageCodecInfo[] info = ImageCodecInfo.GetImageEncoders();
 
             for (int i = 0; i < info.Length; i++)
             {
-                string smagic = type.ToString();
-
                 if (info[i].MimeType.ToUpper() == type.ToUpper())
                 {
                     return info[i];
