@@ -208,7 +208,7 @@ namespace DbWebQViewer
         private PageSettings m_pagesettings = new PageSettings();
         private PrinterSettings m_printersettings = new PrinterSettings();
 
-        private static System.Net.Security.RemoteCertificateValidationCallback c;
+        private static System.Net.Security.RemoteCertificateValidationCallback m_certificatecallback;
 
         ImageProcessor m_emailattachments = new ImageProcessor();
         ImageProcessor m_faxattachments = new ImageProcessor();
@@ -239,11 +239,11 @@ namespace DbWebQViewer
             // The callback accepts a server certificate only when there are no SSL policy errors.
             // It is kept in a static field, and each new control replaces the one added before in
             // the process-wide ServicePointManager list.
-            ServicePointManager.ServerCertificateValidationCallback -= c;
-            c = (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => { return sslPolicyErrors == SslPolicyErrors.None; };
+            ServicePointManager.ServerCertificateValidationCallback -= m_certificatecallback;
+            m_certificatecallback = (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => { return sslPolicyErrors == SslPolicyErrors.None; };
             // ServerCertificateValidationCallback is global to the AppDomain, so this affects
             // every HTTP request the host process makes, not just this control's downloads.
-            ServicePointManager.ServerCertificateValidationCallback += c;
+            ServicePointManager.ServerCertificateValidationCallback += m_certificatecallback;
             tbDisplay.Visible = false;
             lvAnnotations.Visible = false;
             this.Disposed += new EventHandler(uctlViewer_Disposed);
