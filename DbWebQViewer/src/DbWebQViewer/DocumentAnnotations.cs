@@ -126,78 +126,78 @@ namespace DbWebQViewer
 
                 foreach (string j in lines)
                 {
-                    string data1 = "", data2 = "" ;
+                    string name = "", value = "" ;
                     // Trimming removes a trailing carriage return, so lines ending in CR LF parse
                     // the same as lines ending in LF.
-                    string j2 = j.Trim();
-                    if (DbArchiveLib.Common.Split(j2, ref data1, ref data2, ':') == false)
+                    string line = j.Trim();
+                    if (DbArchiveLib.Common.Split(line, ref name, ref value, ':') == false)
                         continue;
 
                     // Field names are compared in upper case. Unknown fields are ignored, and a
                     // field repeated within a record keeps its last value.
-                    if (data1.ToUpper() == "ARCH_USER")
-                        ((Annotation)objannot.GraphicalData).UserData = data2;
-                    else if (data1.ToUpper() == "ARCH_DATE")
+                    if (name.ToUpper() == "ARCH_USER")
+                        ((Annotation)objannot.GraphicalData).UserData = value;
+                    else if (name.ToUpper() == "ARCH_DATE")
                     {
-                        ((Annotation)objannot.GraphicalData).Date = data2;
-                        objannot.Date = data2;
+                        ((Annotation)objannot.GraphicalData).Date = value;
+                        objannot.Date = value;
                     }
-                    else if (data1.ToUpper() == "TYPE")
+                    else if (name.ToUpper() == "TYPE")
                     {
-                        if (Int32.TryParse(data2, out val))
+                        if (Int32.TryParse(value, out val))
                             ((Annotation)objannot.GraphicalData).Type = val;
                     }
-                    else if (data1.ToUpper() == "VALUE")
+                    else if (name.ToUpper() == "VALUE")
                     {
-                        ((Annotation)objannot.GraphicalData).Text = Decode(data2);
+                        ((Annotation)objannot.GraphicalData).Text = Decode(value);
                     }
-                    else if (data1.ToUpper() == "XPOS")
+                    else if (name.ToUpper() == "XPOS")
                     {
-                        if (Int32.TryParse(data2, out val))
+                        if (Int32.TryParse(value, out val))
                             ((Annotation)objannot.GraphicalData).Left = val;
                     }
-                    else if (data1.ToUpper() == "YPOS")
+                    else if (name.ToUpper() == "YPOS")
                     {
-                        if (Int32.TryParse(data2, out val))
+                        if (Int32.TryParse(value, out val))
                             ((Annotation)objannot.GraphicalData).Top = val;
                     }
-                    else if (data1.ToUpper() == "WIDTH")
+                    else if (name.ToUpper() == "WIDTH")
                     {
-                        if (Int32.TryParse(data2, out val))
+                        if (Int32.TryParse(value, out val))
                             ((Annotation)objannot.GraphicalData).Width = val;
                     }
-                    else if (data1.ToUpper() == "HEIGHT")
+                    else if (name.ToUpper() == "HEIGHT")
                     {
-                        if (Int32.TryParse(data2, out val))
+                        if (Int32.TryParse(value, out val))
                             ((Annotation)objannot.GraphicalData).Height = val;
                     }
-                    else if (data1.ToUpper() == "BACK_COLOUR")
+                    else if (name.ToUpper() == "BACK_COLOUR")
                     {
                         // Colours are stored as BGR integers, so they pass through BGR2ARGBColor
                         // rather than Color.FromArgb directly.
-                        if (Int32.TryParse(data2, out val))
+                        if (Int32.TryParse(value, out val))
                             ((Annotation)objannot.GraphicalData).BackColor = BGR2ARGBColor(val);
                     }
-                    else if (data1.ToUpper() == "FORE_COLOUR")
+                    else if (name.ToUpper() == "FORE_COLOUR")
                     {
-                        if (Int32.TryParse(data2, out val))
+                        if (Int32.TryParse(value, out val))
                             ((Annotation)objannot.GraphicalData).ForeColor = BGR2ARGBColor(val);
                     }
-                    else if (data1.ToUpper() == "TIME")
+                    else if (name.ToUpper() == "TIME")
                     {
-                        ((Annotation)objannot.GraphicalData).Time = Common.TimeSecsSinceMidnightToLocale(data2);
-                        objannot.Time = data2;
+                        ((Annotation)objannot.GraphicalData).Time = Common.TimeSecsSinceMidnightToLocale(value);
+                        objannot.Time = value;
                     }
-                    else if (data1.ToUpper() == "FONT_NAME")
-                        ((Annotation)objannot.GraphicalData).FontName = data2;
-                    else if (data1.ToUpper() == "FONT_SIZE")
+                    else if (name.ToUpper() == "FONT_NAME")
+                        ((Annotation)objannot.GraphicalData).FontName = value;
+                    else if (name.ToUpper() == "FONT_SIZE")
                     {
-                        if (Int32.TryParse(data2, out val))
+                        if (Int32.TryParse(value, out val))
                             ((Annotation)objannot.GraphicalData).FontSize = val;
                     }
-                    else if (data1.ToUpper() == "PG_NO")
+                    else if (name.ToUpper() == "PG_NO")
                     {
-                        if (Int32.TryParse(data2, out val))
+                        if (Int32.TryParse(value, out val))
                             objannot.PageIdx = val;
                     }
                     else

@@ -38,16 +38,16 @@ namespace DbWebQViewer
       // True if success, false otherwise
       //******************************************************
 
-      string	str1 = "";
+      string	strbaseurl = "";
       bool bisback = false;
-      string page_url1 = "";
+      string strfront = "";
       string strback = null;
       int back_rotation = 0;
       int front_rotation = 0;
 
         // Every side request shares this GETBLOBCACHE base URL. Only the page index parameter is
         // appended per side.
-        str1 = m_dbwebqhosturl + m_dbwebqurl + "?" + m_dbqcmdname + "=GETBLOBCACHE&" + m_sidname + "=" + m_sidvalue + "&" + m_blobname + "=" + m_blobvalue + "&" + m_blobtypename + "=" + m_blobtypevalue;
+        strbaseurl = m_dbwebqhosturl + m_dbwebqurl + "?" + m_dbqcmdname + "=GETBLOBCACHE&" + m_sidname + "=" + m_sidvalue + "&" + m_blobname + "=" + m_blobvalue + "&" + m_blobtypename + "=" + m_blobtypevalue;
       
       // Get Front and Back data
 
@@ -64,10 +64,10 @@ namespace DbWebQViewer
           // stays null and the back load below is skipped.
           if (!String.IsNullOrEmpty(page1.BackName))
             {
-              strback = str1 + "&" + this.m_pageidxname + "=" + page1.BackPosition;
+              strback = strbaseurl + "&" + this.m_pageidxname + "=" + page1.BackPosition;
                back_rotation = page1.BackRotation;
             }
-         page_url1 = str1 + "&" + this.m_pageidxname + "=" + page1.FrontPosition;
+         strfront = strbaseurl + "&" + this.m_pageidxname + "=" + page1.FrontPosition;
          front_rotation = page1.FrontRotation;
         }
       else
@@ -76,26 +76,26 @@ namespace DbWebQViewer
             {
             if (!String.IsNullOrEmpty(page1.BackName))
             {
-              page_url1 = str1 + "&" + this.m_pageidxname + "=" + page1.BackPosition;
+              strfront = strbaseurl + "&" + this.m_pageidxname + "=" + page1.BackPosition;
               front_rotation = page1.BackRotation;
             }
             else
             {
-              page_url1 = str1 + "&" + this.m_pageidxname + "=" + page1.FrontPosition;
+              strfront = strbaseurl + "&" + this.m_pageidxname + "=" + page1.FrontPosition;
               front_rotation = page1.FrontRotation;
             }
           }
       else
       {
-          page_url1 = str1 + "&" + this.m_pageidxname + "=" + page1.FrontPosition;
+          strfront = strbaseurl + "&" + this.m_pageidxname + "=" + page1.FrontPosition;
           front_rotation = page1.FrontRotation;
         }
       }
-      LogMessage(page_url1);
+      LogMessage(strfront);
 
         // The front is loaded before the back. A front failure returns early, so no back is
         // attempted.
-        if (!LoaddbViewPage(page_url1, front_rotation, false)) return false;
+        if (!LoaddbViewPage(strfront, front_rotation, false)) return false;
 
         LogMessage("Front viewer page loaded.");
 
@@ -494,14 +494,14 @@ namespace DbWebQViewer
 
       // Generate the URL for acceesing the document list
 
-      string str1 = "";
-      str1 = m_dbwebqhosturl + m_dbwebqurl + "?" + m_dbqcmdname + "=GETDL&" + m_sidname + "=" + m_sidvalue + "&" + m_blobname + "=" + m_blobvalue;
-      LogMessage(str1);
+      string strdlurl = "";
+      strdlurl = m_dbwebqhosturl + m_dbwebqurl + "?" + m_dbqcmdname + "=GETDL&" + m_sidname + "=" + m_sidvalue + "&" + m_blobname + "=" + m_blobvalue;
+      LogMessage(strdlurl);
 
       // Read the data from the server into a string array
       // Note: Single line data stream must be returned, otherwise we dont know where lines start/end
 
-      string[] strDataLines = this.ReadURLDataLines(str1, "Read DL", m_const_asc_name);
+      string[] strDataLines = this.ReadURLDataLines(strdlurl, "Read DL", m_const_asc_name);
       if (strDataLines == null) return false;
 
       // If we have data initialised the page structure

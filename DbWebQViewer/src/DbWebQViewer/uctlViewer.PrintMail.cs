@@ -215,8 +215,8 @@ namespace DbWebQViewer
         private void PrintAllPagesHandler(object sender, PrintPageEventArgs e, Stream HTTPStream)
         {
             Image img = null;
-            bool grotation1 = false;
-            bool grotation2 = false;
+            bool isprintlandscape = false;
+            bool isimagelandscape = false;
 
             try
             {
@@ -234,15 +234,15 @@ namespace DbWebQViewer
             // 1700x1100 landscape image on a portrait page is turned 90 degrees, while a landscape
             // image on a landscape page is drawn as it is.
             if (e.Graphics.VisibleClipBounds.Size.Width > e.Graphics.VisibleClipBounds.Size.Height)
-                grotation1 = true;
+                isprintlandscape = true;
             if (img.Size.Width > img.Size.Height)
-                grotation2 = true;
+                isimagelandscape = true;
 
             System.Drawing.Drawing2D.GraphicsState gstate = null;
             try
             {
                 gstate = null;
-                if (grotation1 != grotation2) 
+                if (isprintlandscape != isimagelandscape) 
                 {
                     // Save the graphics state before rotating so that Restore gives the next page
                     // an unrotated transform.
@@ -296,8 +296,8 @@ namespace DbWebQViewer
         private void PrintCurrentPageHandler(object sender, PrintPageEventArgs e, Stream HTTPStream)
         {
             Image img = null;
-            bool grotation1 = false;
-            bool grotation2 = false;
+            bool isprintlandscape = false;
+            bool isimagelandscape = false;
             
             int x = e.MarginBounds.Left;
             int y = e.MarginBounds.Top;
@@ -313,15 +313,15 @@ namespace DbWebQViewer
                 return;
             }
             if (e.Graphics.VisibleClipBounds.Size.Width > e.Graphics.VisibleClipBounds.Size.Height)
-                grotation1 = true;
+                isprintlandscape = true;
             if (img.Size.Width > img.Size.Height)
-                grotation2 = true;
+                isimagelandscape = true;
             
             System.Drawing.Drawing2D.GraphicsState gstate = null;
             try
             {
                 gstate = null;
-                if (grotation1 != grotation2) 
+                if (isprintlandscape != isimagelandscape) 
                 {
                     gstate = e.Graphics.Save();
                     e.Graphics.RotateTransform(90);
